@@ -1,0 +1,11 @@
+public class PromotionHistory
+{
+    public int count;
+    public string date;
+    
+    public PromotionHistory(int count, string date)
+    {
+        this.count = count;
+        this.date = date;
+    }
+}

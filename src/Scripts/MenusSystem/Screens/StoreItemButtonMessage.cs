@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StoreItemButtonMessage : MonoBehaviour 
+{
+    private void ItemBackgroundOnClick()
+    {
+        EventManager.RaiseOnSendGameObject(gameObject);
+    }
+}
