@@ -520,6 +520,7 @@ public static class NavigationGrid
 			for (int i = 0; i < random_node; i ++)
 				step = m_bfs_nodes.Dequeue ();
 			
+			step = m_bfs_nodes.Dequeue ();
 			return true;
 		}
 		

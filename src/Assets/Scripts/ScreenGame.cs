@@ -360,11 +360,11 @@ public class ScreenGame : MenuScreen
             m_session.ChangeArena(m_nextBattleIndex);
         }
 
-        if (m_session.State == BattleManager.BattleState.INITIAL)
+        if (m_session.State == BattleManager.BattleState.IDLE)
         {
             m_dayProgressFront.transform.position = m_dayProgressStart.transform.position;
         }
-        if (m_session.State != BattleManager.BattleState.INITIAL)
+        if (m_session.State != BattleManager.BattleState.IDLE)
         {
             SetState(State.IDLE);
         }

@@ -302,7 +302,7 @@ public class BattleManager : MonoBehaviour
 				
 				m_totalBattleTimer			= 0.0f;
 
-				m_spawner.SetDifficulty(m_difficulty, m_spawnRate, m_battles[m_currentBattle].StartMinCapacity, m_battles[m_currentBattle].EndMinCapacity, m_enemiesCurrentSpeed);
+				m_spawner.SetDifficulty(m_difficulty, m_spawnRate, m_battles[m_currentBattle].StartMinCapacity, m_battles[m_currentBattle].StartMaxCapacity, m_enemiesCurrentSpeed);
 				m_spawner.EnableSpawning();
 				GameManager.instance.m_music.Play(MusicManager.Track.GAME);
 
@@ -430,7 +430,7 @@ public class BattleManager : MonoBehaviour
 	
 	private void UpdateSpeed()
 	{
-		if ((Time.time > (m_enemiesCurrentSpeedLastRiseTimeStamp + m_enemiesCurrentSpeedRiseTime)) && (m_difficulty + 1 <= m_battles[ m_currentBattle ].MaxSpeed))
+		if ((Time.time > (m_enemiesCurrentSpeedLastRiseTimeStamp + m_enemiesCurrentSpeedRiseTime)) && (m_enemiesCurrentSpeed + .1f <= m_battles[ m_currentBattle ].MaxSpeed))
 		{
 			m_enemiesCurrentSpeed += .1f;
 			m_spawner.m_enemiesSpeed = m_enemiesCurrentSpeed;
@@ -442,7 +442,7 @@ public class BattleManager : MonoBehaviour
 	{
 		if ((Time.time > (m_spawnRateLastRiseTimeStamp + m_spawnRateRiseTime)) && (m_spawnRate + 1 <= m_battles[ m_currentBattle ].EndSpawnRate))
 		{
-			--m_spawnRate;
+			++m_spawnRate;
 			
 			m_spawner.m_wave_spawnrate = m_spawnRate;
 			m_spawnRateLastRiseTimeStamp = Time.time;

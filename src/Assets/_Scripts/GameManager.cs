@@ -110,7 +110,7 @@ public class GameManager : MonoBehaviour
 	{
 		PlayerData.m_currentSession++;
 		PlayerData.m_averageSessionDuration = (float)(((PlayerData.m_averageSessionDuration * (PlayerData.m_currentSession - 1)) +
-													m_sessionTime) / PlayerData.m_currentSession / 60.0f);
+													m_sessionTime / 60.0f) / PlayerData.m_currentSession);
 		m_sessionTime = 0.0f;
 		PlayerData.Save();
 	}

@@ -318,7 +318,7 @@ public class EnemyEntity : GameEntity
         {
             m_has_pickup                = true;
             m_pickup_probability        = enemy.m_pickup_probability;
-			m_pickup_total_probability	= enemy.m_pickup_total_probability + PropertiesManager.m_permanent.GetProperty("luck").GetModifier(PlayerData.m_scavengeLevel);
+			m_pickup_total_probability	= enemy.m_pickup_total_probability + PropertiesManager.m_permanent.GetProperty("luck").GetModifier(PlayerData.m_luckLevel);
         }
         else
         {

@@ -75,10 +75,10 @@ public class UserReport : MonoBehaviour
 		BattleReport b = new BattleReport();
 
 		b.won = !battle.m_isLost;
-		b.battleIndex = (b.won) ? battle.m_currentBattle - 1 : battle.m_currentBattle;
+		b.battleIndex = battle.m_currentBattle;
 
-		int goldBonus = (battle.m_isLost) ? 0 : ScoreManager.GetGoldBonusForBattle(PlayerData.m_currentBattle - 1);
-		int crystalsBonus = (battle.m_isLost) ? 0 : ScoreManager.GetCrystalsBonusForBattle(PlayerData.m_currentBattle - 1);
+		int goldBonus = (battle.m_isLost || (!battle.m_battleIncremented && battle.m_currentBattle != 100)) ? 0 : ScoreManager.GetGoldBonusForBattle(battle.m_currentBattle - 1);
+		int crystalsBonus = (battle.m_isLost || (!battle.m_battleIncremented && battle.m_currentBattle != 100)) ? 0 : ScoreManager.GetCrystalsBonusForBattle(battle.m_currentBattle - 1);
 
 		b.goldEarned = battle.m_dayGoldGain + goldBonus;
 		b.crystalsEarned = crystalsBonus;

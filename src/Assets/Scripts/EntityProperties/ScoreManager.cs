@@ -51,7 +51,7 @@ public class ScoreManager
         {
             return m_properties.enemyTiers[tierId].mana;
         }
-        catch (System.IndexOutOfRangeException)
+        catch (System.Collections.Generic.KeyNotFoundException)
         {
             if(GameManager.DEBUG_ENABLED)Debug.Log("tier doesn't exists");
             return 0;
@@ -65,7 +65,7 @@ public class ScoreManager
         {
             return m_properties.enemyTiers[tierId].score;
         }
-        catch (System.IndexOutOfRangeException)
+        catch (System.Collections.Generic.KeyNotFoundException)
         {
             if (GameManager.DEBUG_ENABLED) Debug.Log("tier doesn't exists");
             return 0;
@@ -79,7 +79,7 @@ public class ScoreManager
         {
             return m_properties.enemyTiers[tierId].gold;
         }
-        catch (System.IndexOutOfRangeException)
+        catch (System.Collections.Generic.KeyNotFoundException)
         {
             if (GameManager.DEBUG_ENABLED) Debug.Log("tier doesn't exists");
             return 0;
@@ -92,7 +92,7 @@ public class ScoreManager
         {
             return m_properties.enemyTiers[tierId].xp;
         }
-        catch (System.IndexOutOfRangeException)
+        catch (System.Collections.Generic.KeyNotFoundException)
         {
             if (GameManager.DEBUG_ENABLED) Debug.Log("tier doesn't exists");
             return 0;

@@ -123,7 +123,7 @@ public static class PlayerData
  
     public static bool m_receivedGoogleBonus = false;
  
-    public static int m_selectedElemental = (int)Battle_BlockType.BALLISTA;
+    public static int m_selectedElemental = (int)GROUND_POWER_TYPE.BALLISTA;
  
     public static HashSet<int> m_showOnceWaves = new HashSet<int>();
 	
@@ -885,7 +885,7 @@ public static class PlayerData
         m_iceUnlocked = true;
         m_fireUnlocked = false;
         m_earthUnlocked = false;
-        m_selectedElemental = (int)Battle_BlockType.FIRE;
+        m_selectedElemental = (int)GROUND_POWER_TYPE.FIRE;
  
         m_iceSlowDurationLevel = 0;
         m_iceFreezeChanceLevel = 0;

@@ -7,6 +7,7 @@ public class ScreenAbout : MenuScreen
     public int m_CurrentPage =1;
     private List<string> PageNameList = new List<string>();
     public List<UISprite> PointSpriteList = new List<UISprite>();
+    private string m_showParam; // Back returns the param this screen was shown with (the pause state only when opened from the pause)
 	public override void Awake()
 	{
 		base.Awake();
@@ -23,6 +24,7 @@ public class ScreenAbout : MenuScreen
 	public override void Show(string param = null)
 	{
 		base.Show(param);
+        m_showParam = param;
         m_CurrentPage = 1;
 
         SetHelpSprite(m_CurrentPage);
@@ -34,7 +36,7 @@ public class ScreenAbout : MenuScreen
         base.Update();
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            m_menuManager.Back(Constants.gamePauseState);
+            m_menuManager.Back(m_showParam);
         }
     }
     /// <summary>
@@ -84,7 +86,7 @@ public class ScreenAbout : MenuScreen
 		base.OnClick(button);
         if (button.name == "ButtonBack")
         {
-            m_menuManager.Back(Constants.gamePauseState);
+            m_menuManager.Back(m_showParam);
         }
         if (button.name == "ButtonLeftArrow")
         {

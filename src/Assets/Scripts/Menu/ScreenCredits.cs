@@ -3,6 +3,8 @@ using UnityEngine;
 //! Implements the behavior for the Credits screen.
 public class ScreenCredits : MenuScreen
 {
+	private string m_showParam; // Back returns the param this screen was shown with (the pause state only when opened from the pause)
+
 	public ScreenCredits()
 	{
 	}
@@ -10,6 +12,7 @@ public class ScreenCredits : MenuScreen
 	public override void Show(string param = null)
 	{
 		base.Show(param);
+		m_showParam = param;
 	}
 	
 	private void Update()
@@ -18,7 +21,7 @@ public class ScreenCredits : MenuScreen
 
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{	// revert us to the game pause screen.
-			m_menuManager.Back(Constants.gamePauseState, false);
+			m_menuManager.Back(m_showParam, false);
 		}
 	}
 	
@@ -26,7 +29,7 @@ public class ScreenCredits : MenuScreen
 		base.OnClick(button);
 		
 		if(button.name == "ButtonBack") { 
-			m_menuManager.Back(Constants.gamePauseState, false);
+			m_menuManager.Back(m_showParam, false);
 		}
 	}
 }

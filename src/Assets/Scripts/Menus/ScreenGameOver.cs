@@ -385,7 +385,7 @@ public class ScreenGameOver : MenuScreen
                 // Logic for filling the bar with yellow
                 m_levelBar.fillAmount = Easing.Apply(m_startFill, m_endFill, m_timer, m_barFillDuration, EasingType.LINEAR);
                 int xpLven =(ExperienceManager.GetXpForLevel(m_currentLevel+1) - ExperienceManager.GetXpForLevel(m_currentLevel));
-                m_levelXpLabel.text = string.Format("{0}/{1}", string.Format("{0:n0}", Mathf.Floor(m_levelBar.fillAmount * (xpLven + ExperienceManager.GetXpForLevel(m_currentLevel)))), string.Format("{0:n0}", (xpLven + ExperienceManager.GetXpForLevel(m_currentLevel))));
+                m_levelXpLabel.text = string.Format("{0}/{1}", string.Format("{0:n0}", Mathf.Floor(ExperienceManager.GetXpForLevel(m_currentLevel) + m_levelBar.fillAmount * xpLven)), string.Format("{0:n0}", (xpLven + ExperienceManager.GetXpForLevel(m_currentLevel))));
 
                 if (m_timer >= m_barFillDuration) {
                     if (!m_leveledUp) {

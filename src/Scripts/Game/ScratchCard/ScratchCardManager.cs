@@ -118,7 +118,7 @@ public class ScratchCardManager : MonoBehaviour
 		{
 			if(CheckDailyBonusConditions())
 			{
-				PlayerData.m_bonusDays ++;
+				if (PlayerData.m_bonusDays < TOP_DAY) PlayerData.m_bonusDays ++;
 			}
 			else
 			{
@@ -126,6 +126,7 @@ public class ScratchCardManager : MonoBehaviour
 			}
 
 			m_scratchesLeft = PlayerData.m_bonusDays;
+			PlayerData.m_lastScratchCardDate = OnlineTimeManager.Instance.GetTime().ToString("yyyy-MM-d HH:mm");
 
 			InitBoard(m_scratchesLeft);
 			m_gameActive = true;

@@ -174,7 +174,7 @@ public class ScreenSplash : MonoBehaviour
             case LoadingState.GAME_SCENE_LOADING:
                 {
                     m_loadingProgress = LOADING_PROGRESS_WEIGHT[0] + LOADING_PROGRESS_WEIGHT[1] +
-                        (LOADING_PROGRESS_WEIGHT[(int)m_loadingState] * m_asyncMenuState.progress);
+                        (LOADING_PROGRESS_WEIGHT[(int)m_loadingState] * m_asyncGameState.progress);
                 }
                 break;
             case LoadingState.WAITING_FINISH:

@@ -43,7 +43,7 @@ public class StoreItem : BaseStoreItem
             case "ELEMENTAL_FIRE_TRAP_TIME":
                 m_type = StoreItemType.ELEMENTAL_FIRE_TRAP_TIME;
                 break;
-            case "ELEMENTAL_ELEMENTAL_FIRE_BURN_TIME":
+            case "ELEMENTAL_FIRE_BURN_TIME":
                 m_type = StoreItemType.ELEMENTAL_FIRE_BURN_TIME;
                 break;
             case "MANA_SIZE":
@@ -122,7 +122,7 @@ public class StoreItem : BaseStoreItem
                 if (PlayerData.m_currencyCrystals >= m_levelProperties[m_currentLevel].price)
                 {  
                     PlayerData.m_currencyCrystals -= (int)m_levelProperties[m_currentLevel].price;
-                    balanceBefore = PlayerData.m_currencyGold;
+                    balanceBefore = PlayerData.m_currencyCrystals + (int)m_levelProperties[m_currentLevel].price;
                 }
                 else
                     return PurchaseState.CRYSTAL_NOTENOUGH;
@@ -132,7 +132,7 @@ public class StoreItem : BaseStoreItem
                 if (PlayerData.m_currencyGold >= m_levelProperties[m_currentLevel].price)
                 {
                     PlayerData.m_currencyGold -= (int)m_levelProperties[m_currentLevel].price;
-                    balanceBefore = PlayerData.m_currencyCrystals;
+                    balanceBefore = PlayerData.m_currencyGold + (int)m_levelProperties[m_currentLevel].price;
 
                     string logTemp = StringManager.Instance.GetString(m_levelProperties[m_currentLevel].title) + "Lv." + (m_currentLevel + 1) + "," 
                         + m_levelProperties[m_currentLevel].price.ToString() + "," + PlayerData.m_currencyGold.ToString();

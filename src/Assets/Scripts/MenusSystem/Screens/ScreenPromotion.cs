@@ -19,6 +19,7 @@ public class ScreenPromotion : MenuScreen
     public override void Show(string param = null)
     {
         base.Show(param);
+        if (GameManager.instance != null && GameManager.instance.m_promotionsManager != null && GameManager.instance.m_promotionsManager.GetPromotion() != null) ApplyPromotion(GameManager.instance.m_promotionsManager.GetPromotion());
     }
 
     public override void Update()

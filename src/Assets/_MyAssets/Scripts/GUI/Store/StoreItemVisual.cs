@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using CurrencyType = StoreProperties.CurrencyType;
+// currency enum: the global CurrencyType (Assets/Scripts/Data/CurrencyType.cs)
 
 public class StoreItemVisual : MonoBehaviour 
 {
@@ -114,7 +114,7 @@ public class StoreItemVisual : MonoBehaviour
 		    case State.AVAILABLE:
 		        price = string.Format("{0:n0}", visual.m_properties.price);
 			
-                if( visual.m_properties.currencyType == StoreProperties.CurrencyType.CRYSTALS )
+                if( visual.m_properties.currencyType == CurrencyType.CRYSTALS )
                 {
                     m_currencyImage.enabled = true;
                     m_currencyImage.spriteName = "crystal_small";
@@ -122,14 +122,14 @@ public class StoreItemVisual : MonoBehaviour
                     // Update Graphic
                     m_itemPriceLabel.text = currencySeparator + price;
                 }
-                else if( visual.m_properties.currencyType == StoreProperties.CurrencyType.GOLD )
+                else if( visual.m_properties.currencyType == CurrencyType.GOLD )
                 {
                     m_currencyImage.enabled = true;
                     m_currencyImage.spriteName = "Romans_HUD_gold";
 
                     m_itemPriceLabel.text = currencySeparator + price;
                 }
-                else if( visual.m_properties.currencyType == StoreProperties.CurrencyType.FREE )
+                else if( visual.m_properties.currencyType == CurrencyType.FREE )
                 { 
                     m_itemPriceLabel.enabled       = false;
                     m_currencyImage.enabled     = false;
@@ -169,7 +169,7 @@ public class StoreItemVisual : MonoBehaviour
 			case State.NOT_AVAILABLE:
                 price = string.Format("{0:n0}", visual.m_properties.price);
 			
-                if( visual.m_properties.currencyType == StoreProperties.CurrencyType.CRYSTALS )
+                if( visual.m_properties.currencyType == CurrencyType.CRYSTALS )
                 {
                     m_currencyImage.enabled = true;
                     m_currencyImage.spriteName = "crystal_small";
@@ -177,14 +177,14 @@ public class StoreItemVisual : MonoBehaviour
                     // Update Graphic
                     m_itemPriceLabel.text = currencySeparator + price;
                 }
-                else if( visual.m_properties.currencyType == StoreProperties.CurrencyType.GOLD )
+                else if( visual.m_properties.currencyType == CurrencyType.GOLD )
                 {
                     m_currencyImage.enabled = true;
                     m_currencyImage.spriteName = "Gold_coin";
 
                     m_itemPriceLabel.text = currencySeparator + price;
                 }
-                else if( visual.m_properties.currencyType == StoreProperties.CurrencyType.FREE )
+                else if( visual.m_properties.currencyType == CurrencyType.FREE )
                 { 
                     m_itemPriceLabel.enabled       = false;
                     m_currencyImage.enabled     = false;
@@ -246,16 +246,16 @@ public class StoreItemVisual : MonoBehaviour
                 NGUITools.SetActive(m_currencyImage.gameObject   ,false); 
                 NGUITools.SetActive(m_disabledButtonParent.gameObject, true);
                 
-                if( visual.m_properties.currencyType == StoreProperties.CurrencyType.CRYSTALS ||
-                    visual.m_properties.currencyType == StoreProperties.CurrencyType.GOLD )
+                if( visual.m_properties.currencyType == CurrencyType.CRYSTALS ||
+                    visual.m_properties.currencyType == CurrencyType.GOLD )
                 {
                     m_disabledButtonLabel.text = StringManager.Instance.GetString("BUTTON_MAX"); 
                 }
-                else if( visual.m_properties.currencyType == StoreProperties.CurrencyType.REAL_MONEY )
+                else if( visual.m_properties.currencyType == CurrencyType.REAL_MONEY )
                 {
                     m_disabledButtonLabel.text = "OWNED";
                 }
-                else if( visual.m_properties.currencyType == StoreProperties.CurrencyType.FREE )
+                else if( visual.m_properties.currencyType == CurrencyType.FREE )
                 {
                     m_disabledButtonLabel.text = StringManager.Instance.GetString("BUTTON_NO_OFFERS");
                 }
@@ -424,8 +424,8 @@ public class StoreItemVisual : MonoBehaviour
 	public bool SetCurrencyImageActive()
 	{
         StoreItemVisualProperties properties = m_storeItemLogical.GetVisualLevelProperties();
-        if( properties.m_properties.currencyType == StoreProperties.CurrencyType.GOLD || 
-           properties.m_properties.currencyType == StoreProperties.CurrencyType.CRYSTALS )
+        if( properties.m_properties.currencyType == CurrencyType.GOLD || 
+           properties.m_properties.currencyType == CurrencyType.CRYSTALS )
 		{
 			return true;
 		}

@@ -1,0 +1,11 @@
+// What the player's swipe releases: the elemental ground powers.
+// PlayerData.m_selectedElemental keeps it as an int (once named Battle_BlockType there);
+// BALLISTA is the value before any elemental is chosen.
+public enum GROUND_POWER_TYPE
+{
+	BALLISTA,
+	WATER,
+	FIRE,
+	EARTH,
+	WIND
+};

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+// The base of the platform achievements managers (sign-in and the achievements page).
+// GameManager adds the platform's one (AndroidAchievementsManager) and calls Init; the main menu's Google button calls Show.
+public class BaseAchievementsManager : MonoBehaviour
+{
+	protected bool m_initialised = false;
+
+	public virtual void Init()
+	{
+		m_initialised = true;
+	}
+
+	public virtual void Show()
+	{
+	}
+}

@@ -1,0 +1,321 @@
+// Stand-in for the Unity asset types (Unity engine): TextAsset, Texture, Texture2D, Material, Shader, Mesh, AudioClip,
+// AnimationClip. The art itself is absent: a texture keeps its size and any bytes it was given, a clip its length
+// (0 for a placeholder), a material its colour, texture and shader, a mesh its vertices.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		private byte[] m_bytes;
+
+		internal TextAsset(string name, byte[] bytes)
+		{
+			m_name = name;
+			m_bytes = bytes;
+		}
+
+		public string text
+		{
+			get { return Encoding.UTF8.GetString(m_bytes); }
+		}
+
+		public byte[] bytes
+		{
+			get { return m_bytes; }
+		}
+	}
+
+	public class Texture : Object
+	{
+		internal int m_width;
+		internal int m_height;
+
+		public virtual int width
+		{
+			get { return m_width; }
+			set { m_width = value; }
+		}
+
+		public virtual int height
+		{
+			get { return m_height; }
+			set { m_height = value; }
+		}
+	}
+
+	public class Texture2D : Texture
+	{
+		private byte[] m_png;
+
+		public Texture2D(int width, int height)
+		{
+			m_width = width;
+			m_height = height;
+		}
+
+		// keeps the bytes; the size is read from a PNG header when there is one
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length == 0)
+			{
+				return false;
+			}
+			m_png = (byte[])data.Clone();
+			if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+			{
+				m_width = ReadInt(data, 16);
+				m_height = ReadInt(data, 20);
+				return true;
+			}
+			m_width = 8;
+			m_height = 8;
+			return false;
+		}
+
+		public void Apply()
+		{
+		}
+
+		// the bytes it was given, else a blank (transparent) PNG of its size
+		public byte[] EncodeToPNG()
+		{
+			if (m_png != null)
+			{
+				return (byte[])m_png.Clone();
+			}
+			MemoryStream raw = new MemoryStream();
+			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Fastest, true))
+			{
+				byte[] row = new byte[1 + m_width * 4];
+				for (int y = 0; y < m_height; y++)
+				{
+					z.Write(row, 0, row.Length);
+				}
+			}
+			MemoryStream png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			byte[] header = new byte[13];
+			WriteInt(header, 0, m_width);
+			WriteInt(header, 4, m_height);
+			header[8] = 8;
+			header[9] = 6;
+			WriteChunk(png, "IHDR", header);
+			WriteChunk(png, "IDAT", raw.ToArray());
+			WriteChunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		private static int ReadInt(byte[] b, int at)
+		{
+			return (b[at] << 24) | (b[at + 1] << 16) | (b[at + 2] << 8) | b[at + 3];
+		}
+
+		private static void WriteInt(byte[] b, int at, int v)
+		{
+			b[at] = (byte)(v >> 24);
+			b[at + 1] = (byte)(v >> 16);
+			b[at + 2] = (byte)(v >> 8);
+			b[at + 3] = (byte)v;
+		}
+
+		private static void WriteChunk(Stream s, string type, byte[] data)
+		{
+			byte[] len = new byte[4];
+			WriteInt(len, 0, data.Length);
+			s.Write(len, 0, 4);
+			byte[] body = new byte[4 + data.Length];
+			Encoding.ASCII.GetBytes(type, 0, 4, body, 0);
+			Array.Copy(data, 0, body, 4, data.Length);
+			s.Write(body, 0, body.Length);
+			uint crc = 0xffffffff;
+			foreach (byte b in body)
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++)
+				{
+					crc = (crc & 1) != 0 ? 0xedb88320 ^ (crc >> 1) : crc >> 1;
+				}
+			}
+			byte[] c = new byte[4];
+			WriteInt(c, 0, (int)(crc ^ 0xffffffff));
+			s.Write(c, 0, 4);
+		}
+	}
+
+	public class Shader : Object
+	{
+		private static Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+
+		// every shader name is known: the same Shader object for the same name
+		public static Shader Find(string name)
+		{
+			Shader s;
+			if (!s_shaders.TryGetValue(name, out s))
+			{
+				s = new Shader();
+				s.m_name = name;
+				s_shaders[name] = s;
+			}
+			return s;
+		}
+	}
+
+	public class Material : Object
+	{
+		private Shader m_shader;
+		private Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
+		private Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
+		private Vector2 m_mainTextureOffset;
+		private Vector2 m_mainTextureScale = new Vector2(1f, 1f);
+
+		public Material(Shader shader)
+		{
+			m_shader = shader;
+			m_name = shader != null ? shader.name : "";
+		}
+
+		public Material(Material source)
+		{
+			m_name = source.m_name;
+			m_shader = source.m_shader;
+			m_colors = new Dictionary<string, Color>(source.m_colors);
+			m_textures = new Dictionary<string, Texture>(source.m_textures);
+			m_mainTextureOffset = source.m_mainTextureOffset;
+			m_mainTextureScale = source.m_mainTextureScale;
+		}
+
+		public Shader shader
+		{
+			get { return m_shader; }
+			set { m_shader = value; }
+		}
+
+		public Color color
+		{
+			get { return GetColor("_Color"); }
+			set { SetColor("_Color", value); }
+		}
+
+		public Texture mainTexture
+		{
+			get { return GetTexture("_MainTex"); }
+			set { SetTexture("_MainTex", value); }
+		}
+
+		public Vector2 mainTextureOffset
+		{
+			get { return m_mainTextureOffset; }
+			set { m_mainTextureOffset = value; }
+		}
+
+		public Vector2 mainTextureScale
+		{
+			get { return m_mainTextureScale; }
+			set { m_mainTextureScale = value; }
+		}
+
+		public void SetColor(string propertyName, Color color)
+		{
+			m_colors[propertyName] = color;
+		}
+
+		public Color GetColor(string propertyName)
+		{
+			Color c;
+			if (m_colors.TryGetValue(propertyName, out c))
+			{
+				return c;
+			}
+			return new Color(1f, 1f, 1f, 1f);
+		}
+
+		public void SetTexture(string propertyName, Texture texture)
+		{
+			m_textures[propertyName] = texture;
+		}
+
+		public Texture GetTexture(string propertyName)
+		{
+			Texture t;
+			m_textures.TryGetValue(propertyName, out t);
+			return t;
+		}
+	}
+
+	public class Mesh : Object
+	{
+		private Vector3[] m_vertices = new Vector3[0];
+		private Bounds m_bounds;
+
+		public Vector3[] vertices
+		{
+			get { return (Vector3[])m_vertices.Clone(); }
+			set { m_vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
+		}
+
+		public Bounds bounds
+		{
+			get { return m_bounds; }
+			set { m_bounds = value; }
+		}
+
+		public void RecalculateBounds()
+		{
+			if (m_vertices.Length == 0)
+			{
+				m_bounds = new Bounds(new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
+				return;
+			}
+			Vector3 min = m_vertices[0];
+			Vector3 max = m_vertices[0];
+			foreach (Vector3 v in m_vertices)
+			{
+				min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
+				max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
+			}
+			m_bounds = new Bounds((min + max) * 0.5f, max - min);
+		}
+	}
+
+	public class AudioClip : Object
+	{
+		internal float m_length;
+
+		public float length
+		{
+			get { return m_length; }
+		}
+	}
+
+	public class AnimationClip : Object
+	{
+		internal float m_length;
+		private WrapMode m_wrapMode;
+
+		public float length
+		{
+			get { return m_length; }
+		}
+
+		public WrapMode wrapMode
+		{
+			get { return m_wrapMode; }
+			set { m_wrapMode = value; }
+		}
+	}
+
+	public enum WrapMode
+	{
+		Default = 0,
+		Once = 1,
+		Clamp = 1,
+		Loop = 2,
+		PingPong = 4,
+		ClampForever = 8
+	}
+}

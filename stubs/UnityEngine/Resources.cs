@@ -1,0 +1,233 @@
+// Stand-in for UnityEngine.Resources (Unity engine): reads under Application.dataPath + "/Resources/".
+//   "<path>.prefab.xml"                     -> a prefab GameObject (a template outside the scene; see PrefabLoader.cs)
+//   "<path>.xml" / ".txt" / ".bytes" / ".csv" -> TextAsset
+//   no file, asked for as Texture, Texture2D, AudioClip, Material, AnimationClip, Mesh or Object -> a blank placeholder of
+//   that type named after the path's last part (textures 2 x 2, clips of length 0); a GameObject or TextAsset with no file -> null.
+// What was loaded is kept: the same path gives the same object until Unload/EngineHost.Reset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		private static readonly string[] s_textExtensions = new string[] { ".xml", ".txt", ".bytes", ".csv" };
+		private static Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string key = path + "|" + systemTypeInstance.FullName;
+			Object found;
+			if (s_cache.TryGetValue(key, out found) && Object.IsAlive(found))
+			{
+				return found;
+			}
+			found = LoadUncached(path, systemTypeInstance);
+			if (found != null)
+			{
+				s_cache[key] = found;
+			}
+			return found;
+		}
+
+		private static string FullPath(string path)
+		{
+			return Path.Combine(Application.dataPath, "Resources", path);
+		}
+
+		private static Object LoadUncached(string path, Type type)
+		{
+			string full = FullPath(path);
+			bool wantsObject = type == typeof(Object);
+			if ((wantsObject || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && File.Exists(full + ".prefab.xml"))
+			{
+				GameObject prefab = PrefabForFile(path, full + ".prefab.xml");
+				if (prefab == null || type == typeof(GameObject) || wantsObject)
+				{
+					return prefab;
+				}
+				return prefab.GetComponent(type);
+			}
+			if (wantsObject || type == typeof(TextAsset))
+			{
+				foreach (string ext in s_textExtensions)
+				{
+					if (File.Exists(full + ext))
+					{
+						return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(full + ext));
+					}
+				}
+			}
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				Debug.LogWarning("Resources.Load: no prefab " + path + ".prefab.xml");
+				return null;
+			}
+			if (type == typeof(TextAsset))
+			{
+				return null;
+			}
+			return Placeholder(path, type);
+		}
+
+		// prefabs are cached by path whatever type they were asked for as
+		private static GameObject PrefabForFile(string path, string file)
+		{
+			string key = path + "|prefab";
+			Object found;
+			if (s_cache.TryGetValue(key, out found) && Object.IsAlive(found))
+			{
+				return (GameObject)found;
+			}
+			GameObject prefab = PrefabLoader.Load(file);
+			if (prefab != null)
+			{
+				s_cache[key] = prefab;
+			}
+			return prefab;
+		}
+
+		private static Object Placeholder(string path, Type type)
+		{
+			Object asset;
+			if (type == typeof(Texture) || type == typeof(Texture2D))
+			{
+				// 2 x 2, the size Unity gives an empty texture
+				asset = new Texture2D(2, 2);
+			}
+			else if (type == typeof(AudioClip))
+			{
+				asset = new AudioClip();
+			}
+			else if (type == typeof(Material))
+			{
+				asset = new Material(Shader.Find("Diffuse"));
+			}
+			else if (type == typeof(AnimationClip))
+			{
+				asset = new AnimationClip();
+			}
+			else if (type == typeof(Mesh))
+			{
+				asset = new Mesh();
+			}
+			else if (type == typeof(Object))
+			{
+				Debug.LogWarning("Resources.Load: nothing at " + path + "; a blank placeholder stands in");
+				asset = new Object();
+			}
+			else
+			{
+				Debug.LogWarning("Resources.Load: no placeholder for " + type.Name + " at " + path);
+				return null;
+			}
+			asset.name = Path.GetFileName(path);
+			return asset;
+		}
+
+		public static Object[] LoadAll(string path)
+		{
+			return LoadAll(path, typeof(Object));
+		}
+
+		// every asset in the folder and below
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			List<Object> list = new List<Object>();
+			string dir = FullPath(path);
+			if (!Directory.Exists(dir))
+			{
+				Object one = File.Exists(dir + ".prefab.xml") || HasTextFile(dir) ? Load(path, systemTypeInstance) : null;
+				if (one != null)
+				{
+					list.Add(one);
+				}
+				return list.ToArray();
+			}
+			string root = FullPath("");
+			List<string> files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+			files.Sort(StringComparer.Ordinal);
+			foreach (string file in files)
+			{
+				string rel = file.Substring(root.Length).TrimStart('/', '\\').Replace('\\', '/');
+				string assetPath = null;
+				if (rel.EndsWith(".prefab.xml"))
+				{
+					assetPath = rel.Substring(0, rel.Length - ".prefab.xml".Length);
+				}
+				else
+				{
+					foreach (string ext in s_textExtensions)
+					{
+						if (rel.EndsWith(ext) && !File.Exists(FullPath(rel.Substring(0, rel.Length - ext.Length)) + ".prefab.xml"))
+						{
+							assetPath = rel.Substring(0, rel.Length - ext.Length);
+						}
+					}
+				}
+				if (assetPath == null)
+				{
+					continue;
+				}
+				Object asset = Load(assetPath, systemTypeInstance);
+				if (asset != null && systemTypeInstance.IsInstanceOfType(asset) && !list.Contains(asset))
+				{
+					list.Add(asset);
+				}
+			}
+			return list.ToArray();
+		}
+
+		private static bool HasTextFile(string full)
+		{
+			foreach (string ext in s_textExtensions)
+			{
+				if (File.Exists(full + ext))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// forgets the asset: the next Load gives a fresh one
+		public static void UnloadAsset(Object assetToUnload)
+		{
+			List<string> keys = new List<string>();
+			foreach (KeyValuePair<string, Object> pair in s_cache)
+			{
+				if (pair.Value == assetToUnload)
+				{
+					keys.Add(pair.Key);
+				}
+			}
+			foreach (string key in keys)
+			{
+				s_cache.Remove(key);
+			}
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation op = new AsyncOperation();
+			op.m_done = true;
+			return op;
+		}
+
+		internal static void ClearCache()
+		{
+			s_cache.Clear();
+		}
+	}
+}
