@@ -14,12 +14,17 @@ public class GameHost
 
 	public static string FindAssets()
 	{
-		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Romans.sln")))
+		foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 		{
-			dir = dir.Parent;
+			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+			{
+				if (File.Exists(Path.Combine(dir.FullName, "Romans.sln")))
+				{
+					return Path.Combine(dir.FullName, "src", "Assets");
+				}
+			}
 		}
-		return Path.Combine(dir.FullName, "src", "Assets");
+		return Path.Combine("src", "Assets");
 	}
 
 	// Starts the game from its first scene, with the profile kept in persistentPath.

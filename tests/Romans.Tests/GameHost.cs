@@ -59,10 +59,10 @@ namespace Romans.Tests
 			Application.persistentDataPath = persistentPath;
 			Directory.CreateDirectory(persistentPath);
 
-			// The game's static state as a new process has it: the profile's and settings' fields back to their first values
-			typeof(PlayerData).TypeInitializer.Invoke(null, null);
-			typeof(GameSettings).TypeInitializer.Invoke(null, null);
+			// The game's static state as a new process has it (what loading a profile and the settings does not set again)
 			ProfileWorld.FreshProcess();
+			PlayerData.m_socialNetworksEnabled = true;
+			GameSettings.NOTIFICATIONS.Clear();
 			GameManager.DEBUG_ENABLED = false;
 			typeof(StringManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			GameManager.instance = null;

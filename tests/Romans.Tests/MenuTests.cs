@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +45,8 @@ namespace Romans.Tests
 			Assert.NotNull(GameManager.instance.m_music);
 			Assert.NotNull(MenuManager.instance.GetScreen("ScreenOptions"));
 			Assert.True(GameManager.instance.m_music.IsPlaying(), "menu music not playing");
+			AndroidAchievementsManager achievements = GameManager.instance.m_achievements as AndroidAchievementsManager;
+			Assert.True(achievements != null && achievements.m_initCalls == 1, "Google Play achievements not set up");
 		}
 
 		[Fact]
@@ -262,7 +265,7 @@ namespace Romans.Tests
 
 		// GameManager ends the process when the application quits (as on the device), so quitting runs in the example program.
 		[Fact]
-		public void QuitScreen_Quit_EndsSessionAndSaves()
+		public async Task QuitScreen_Quit_EndsSessionAndSaves()
 		{
 			string profile = GameHost.NewProfileFolder();
 			string example = ExampleProgram();
@@ -270,6 +273,7 @@ namespace Romans.Tests
 			ProcessStartInfo info = new ProcessStartInfo("dotnet");
 			info.ArgumentList.Add(example);
 			info.ArgumentList.Add(profile);
+			info.WorkingDirectory = GameHost.RepoRoot();
 			info.RedirectStandardInput = true;
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;
@@ -277,16 +281,20 @@ namespace Romans.Tests
 			using (Process process = Process.Start(info))
 			{
 				process.StandardInput.WriteLine("wait 8");
+				process.StandardInput.WriteLine("screen");
 				process.StandardInput.WriteLine("key Escape");
 				process.StandardInput.WriteLine("click ButtonQuit");
 				process.StandardInput.WriteLine("wait 2");
 				process.StandardInput.WriteLine("screen");
-				process.StandardInput.Flush();
-				System.Threading.Tasks.Task<string> output = process.StandardOutput.ReadToEndAsync();
-				System.Threading.Tasks.Task<string> errors = process.StandardError.ReadToEndAsync();
+				process.StandardInput.Close();
+				Task<string> output = process.StandardOutput.ReadToEndAsync();
+				Task<string> errors = process.StandardError.ReadToEndAsync();
 				Assert.True(process.WaitForExit(60000), "the example did not end");
-				string seen = output.Result;
-				Assert.DoesNotContain("screen:", seen);
+				// The main menu, then the end on the quit screen's button: the last "screen" line was never read
+				string seen = await output;
+				string problems = await errors;
+				Assert.True(seen.Contains("screen: ScreenMainMenu"), "no main menu seen: " + seen + problems);
+				Assert.DoesNotContain("screen: ScreenQuitApplication", seen);
 			}
 
 			// The profile the quit saved: one session ended
@@ -298,7 +306,7 @@ namespace Romans.Tests
 			Assert.Equal(1, PlayerData.m_currentSession);
 		}
 
-		// The example program's assembly: built beside the tests (same build), else built now
+		// The example program's assembly: beside the tests or built with them, else built now
 		private static string ExampleProgram()
 		{
 			string here = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
@@ -306,6 +314,8 @@ namespace Romans.Tests
 			DirectoryInfo config = new DirectoryInfo(here);
 			string[] candidates = new string[]
 			{
+				// referenced by the tests: copied beside them
+				Path.Combine(here, "Romans.Example.dll"),
 				// artifacts layout: <artifacts>/bin/Romans.Tests/<config> -> <artifacts>/bin/Romans.Example/<config>
 				Path.Combine(config.Parent.Parent.FullName, "Romans.Example", config.Name, "Romans.Example.dll"),
 				// default layout: tests/Romans.Tests/bin/<Config>/<tfm> -> example/bin/<Config>/<tfm>

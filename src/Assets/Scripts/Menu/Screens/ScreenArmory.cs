@@ -6,7 +6,7 @@ using System.Xml.Linq;
 // (bought with gold or crystals), crystal packs and gold packs (bought for real money through the store manager).
 // Each item is a StoreItemVisual entry in the list; its buy button (named after the item's button_name) buys
 // through StoreItemVisual and StoreItem. Not enough gold or crystals spends nothing and says so.
-// Shown with the tab to open ("Upgrades", "Gold", "Crystals"); any other parameter keeps the last tab.
+// Shown with the tab to open ("Upgrades", "Gold", "Crystals"); any other parameter opens the upgrades.
 public class ScreenArmory : MenuScreen
 {
 	//----------------------------------------------------------------
@@ -116,13 +116,9 @@ public class ScreenArmory : MenuScreen
 
 		base.Show(param);
 
-		Time.timeScale = 1.0f;
-
+		// the tab asked for; opened from elsewhere (the main menu, the map's armory button), the upgrades
 		Tabs tab = TabFromParam(param);
-		if (tab != Tabs.ALL)
-		{
-			m_currentTab = tab;
-		}
+		m_currentTab = (tab != Tabs.ALL) ? tab : Tabs.UPGRADES;
 
 		SetState(State.IDLE);
 		ShowTab(m_currentTab);
