@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class GameHost
@@ -12,9 +13,10 @@ public class GameHost
 	public const float FPS = 30f;
 	public const string FIRST_SCENE = "Splash";
 
-	public static string FindAssets()
+	// src/Assets of the checkout: above the program, the working folder, or where this file was built from
+	public static string FindAssets([CallerFilePath] string source = "")
 	{
-		foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+		foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), Path.GetDirectoryName(source) })
 		{
 			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
 			{

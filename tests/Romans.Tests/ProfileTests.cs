@@ -16,7 +16,7 @@ namespace Romans.Tests
 		{
 			EngineHost.Reset();
 
-			Application.dataPath = Path.Combine(FindRepo(), "src", "Assets");
+			Application.dataPath = global::GameHost.FindAssets();
 			string persistent = Path.Combine(Path.GetTempPath(), "romans-profile-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(persistent);
 			Application.persistentDataPath = persistent;
@@ -89,20 +89,6 @@ namespace Romans.Tests
 		}
 
 		public static readonly string[] FILES = { "StoreText", "GeneralText", "Tutorial", "Menu", "Game" };
-
-		public static string FindRepo()
-		{
-			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-			while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Romans.sln")))
-			{
-				dir = dir.Parent;
-			}
-			if (dir == null)
-			{
-				throw new InvalidOperationException("Romans.sln not found above " + AppContext.BaseDirectory);
-			}
-			return dir.FullName;
-		}
 	}
 
 	[Collection("Game")]

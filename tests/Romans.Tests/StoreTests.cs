@@ -107,6 +107,7 @@ namespace Romans.Tests
 			OpenMap();
 			Assert.True(GameHost.Click("Button1"));
 			Assert.True(GameHost.RunUntil(delegate() { return GameHost.CurrentScreenName() == "ScreenGame"; }, 4f));
+			GameHost.Wait(0.5f);
 			BattleManager battle = UnityEngine.Object.FindObjectOfType(typeof(BattleManager)) as BattleManager;
 			Assert.NotNull(battle);
 			return battle;
