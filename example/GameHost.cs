@@ -56,14 +56,8 @@ public class GameHost
 				Debug.LogError("Scene " + name + ": no prefab " + path);
 				continue;
 			}
-			// Objects of a scene keep their own names from their Awake on: the copy is made inactive,
-			// named, then activated (Awake runs then), as Unity wakes a scene's objects
-			bool active = prefab.activeSelf;
-			prefab.SetActive(false);
-			GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
-			prefab.SetActive(active);
-			go.name = prefab.name;
-			go.SetActive(active);
+			// Objects of a scene keep their own names
+			EngineHost.PlaceInScene(prefab);
 		}
 	}
 

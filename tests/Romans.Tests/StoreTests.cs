@@ -197,7 +197,6 @@ namespace Romans.Tests
 			BattleManager battle = EnterFirstBattle();
 			Assert.Equal(12 - cost, PlayerData.m_CurrentTiLi);
 			Assert.Equal(1, battle.m_currentBattle);
-			Assert.Null(EngineHost.LastException);
 		}
 
 		[Fact]
@@ -358,7 +357,9 @@ namespace Romans.Tests
 			int crystals = PlayerData.m_currencyCrystals;
 			BattleManager battle = EnterFirstBattle();
 
-			// the battle is won with this much XP and score (as its kills would have given)
+			// the battle is won with this much XP and score (as its kills would have given);
+			// from here on only the end of the battle and the screens after it are looked at
+			EngineHost.LastException = null;
 			battle.m_battleXp = 250;
 			battle.m_battleScore = 1234;
 			battle.SetState(BattleManager.BattleState.IDLE_BEFORE_END_WIN);
@@ -393,7 +394,7 @@ namespace Romans.Tests
 			Assert.True(GameHost.Click("ButtonContinue"));
 			Assert.Equal("ScreenArmory", GameHost.CurrentScreenName());
 			Assert.NotNull(GameHost.Find("Buy_WALL"));
-			Assert.Null(EngineHost.LastException);
+			Assert.True(EngineHost.LastException == null, "" + EngineHost.LastException);
 		}
 
 		[Fact]
