@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources (Unity engine): reads under Application.dataPath + "/Resources/".
 //   "<path>.prefab.xml"                     -> a prefab GameObject (a template outside the scene; see PrefabLoader.cs)
 //   "<path>.xml" / ".txt" / ".bytes" / ".csv" -> TextAsset
+//   "<path>.obj", asked for as a Mesh          -> a Mesh of its vertices ("v x y z" lines), as Unity imports a model
 //   no file, asked for as Texture, Texture2D, AudioClip, Material, AnimationClip, Mesh or Object -> a blank placeholder of
 //   that type named after the path's last part (textures 2 x 2, clips of length 0); a GameObject or TextAsset with no file -> null.
 // What was loaded is kept: the same path gives the same object until Unload/EngineHost.Reset.
@@ -78,6 +79,10 @@ namespace UnityEngine
 			{
 				return null;
 			}
+			if (type == typeof(Mesh) && File.Exists(full + ".obj"))
+			{
+				return MeshFromObj(path, full + ".obj");
+			}
 			return Placeholder(path, type);
 		}
 
@@ -96,6 +101,29 @@ namespace UnityEngine
 				s_cache[key] = prefab;
 			}
 			return prefab;
+		}
+
+		private static Mesh MeshFromObj(string path, string file)
+		{
+			List<Vector3> vertices = new List<Vector3>();
+			foreach (string line in File.ReadAllLines(file))
+			{
+				string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length >= 4 && words[0] == "v")
+				{
+					vertices.Add(new Vector3(ParseFloat(words[1]), ParseFloat(words[2]), ParseFloat(words[3])));
+				}
+			}
+			Mesh mesh = new Mesh();
+			mesh.name = Path.GetFileName(path);
+			mesh.vertices = vertices.ToArray();
+			mesh.RecalculateBounds();
+			return mesh;
+		}
+
+		private static float ParseFloat(string text)
+		{
+			return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		private static Object Placeholder(string path, Type type)
