@@ -373,6 +373,55 @@ namespace Romans.Tests
 		}
 
 		[Fact]
+		public void Pause_Options_BackToPause()
+		{
+			StartBattle(1);
+			Assert.True(GameHost.Click("PauseButton"));
+			Assert.True(GameHost.Click("ButtonOptions"));
+			Assert.Equal("ScreenOptions", GameHost.CurrentScreenName());
+
+			// music turned off and on again in pause stays silent, and the battle stays stopped
+			Assert.True(GameHost.Click("ButtonMusic"));
+			Assert.True(GameHost.Click("ButtonMusic"));
+			Assert.True(PlayerData.music);
+			Assert.False(GameManager.instance.m_music.IsPlaying());
+			float clock = Battle.m_totalBattleTimer;
+			GameHost.Wait(1f);
+			Assert.Equal(clock, Battle.m_totalBattleTimer);
+
+			Assert.True(GameHost.Click("ButtonBack"));
+			Assert.Equal("ScreenPause", GameHost.CurrentScreenName());
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(GameHost.Click("ButtonResume"));
+			Assert.Equal("ScreenGame", GameHost.CurrentScreenName());
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(Player.m_input_active);
+		}
+
+		[Fact]
+		public void Pause_Quit_AsksFirst_BackToMap()
+		{
+			StartBattle(1);
+			Assert.True(GameHost.RunUntil(delegate() { return Enemies().Count > 0; }, 10f));
+			Assert.True(GameHost.Click("PauseButton"));
+			Assert.True(GameHost.Click("ButtonQuit"));
+			Assert.Equal("ScreenQuitGame", GameHost.CurrentScreenName());
+
+			// resume goes back to the pause; quit there ends the battle as lost and shows the map
+			Assert.True(GameHost.Click("ButtonResume"));
+			Assert.Equal("ScreenPause", GameHost.CurrentScreenName());
+			Assert.True(GameHost.Click("ButtonQuit"));
+			Assert.True(GameHost.Click("ButtonQuit"));
+			Assert.Equal("ScreenMap", GameHost.CurrentScreenName());
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(BattleManager.BattleState.IDLE, Battle.State);
+			Assert.True(Battle.m_isLost);
+			Assert.Empty(Enemies());
+			Assert.False(Player.m_input_active);
+			Assert.Equal(1, PlayerData.m_currentBattle);
+		}
+
+		[Fact]
 		public void WallFalls_Revive_GiveUp_Defeat_GameOver()
 		{
 			StartBattle(1);
