@@ -46,9 +46,7 @@ public class FingerGestures : MonoBehaviour
 		}
 
 		public int Index { get { return m_index; } }
-		public bool IsDown { get { return m_down; } }
 		public Vector2 Position { get { return m_position; } }
-		public Vector2 PreviousPosition { get { return m_previousPosition; } }
 		public Vector2 StartPosition { get { return m_startPosition; } }
 		// Time.time when the finger went down (FingerGestures' own spelling)
 		public float StarTime { get { return m_startTime; } }
@@ -66,11 +64,6 @@ public class FingerGestures : MonoBehaviour
 			fingers[i] = new Finger(i);
 		}
 		return fingers;
-	}
-
-	public static FingerGestures Instance
-	{
-		get { return m_instance; }
 	}
 
 	public static Finger GetFinger(int index)

@@ -59,45 +59,9 @@ public static class NGUITools
 		return go;
 	}
 
-	public static GameObject AddChild(GameObject parent)
-	{
-		GameObject go = new GameObject();
-		if (parent != null)
-		{
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
-		}
-		return go;
-	}
-
-	public static T FindInParents<T>(GameObject go) where T : Component
-	{
-		if (go == null)
-		{
-			return null;
-		}
-		T comp = go.GetComponent<T>();
-		Transform t = go.transform.parent;
-		while (t != null && comp == null)
-		{
-			comp = t.gameObject.GetComponent<T>();
-			t = t.parent;
-		}
-		return comp;
-	}
-
 	public static AudioSource PlaySound(AudioClip clip)
 	{
 		return PlaySound(clip, 1f, 1f);
-	}
-
-	public static AudioSource PlaySound(AudioClip clip, float volume)
-	{
-		return PlaySound(clip, volume, 1f);
 	}
 
 	// plays the clip once on the audio listener's AudioSource (adding the listener to the main camera if there is none)

@@ -9,12 +9,6 @@ public class UIPanel : MonoBehaviour
 
 	List<UIWidget> m_widgets = new List<UIWidget>();
 
-	// the widgets the panel drew at the last refresh
-	public List<UIWidget> widgets
-	{
-		get { return m_widgets; }
-	}
-
 	// NGUI rebuilds its draw calls here; the stand-in collects the active widgets it holds
 	public void Refresh()
 	{

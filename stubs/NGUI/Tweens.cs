@@ -29,7 +29,6 @@ public abstract class UITweener : MonoBehaviour
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
@@ -56,11 +55,6 @@ public abstract class UITweener : MonoBehaviour
 			}
 			return m_amountPerDelta;
 		}
-	}
-
-	public float tweenFactor
-	{
-		get { return m_factor; }
 	}
 
 	protected virtual void OnEnable()
@@ -230,36 +224,7 @@ public abstract class UITweener : MonoBehaviour
 		Sample(m_factor, false);
 	}
 
-	public void Toggle()
-	{
-		if (m_factor > 0f)
-		{
-			m_amountPerDelta = -amountPerDelta;
-		}
-		else
-		{
-			m_amountPerDelta = Mathf.Abs(amountPerDelta);
-		}
-		enabled = true;
-	}
-
 	protected abstract void OnUpdate(float factor, bool isFinished);
-
-	public static T Begin<T>(GameObject go, float duration) where T : UITweener
-	{
-		T comp = go.GetComponent<T>();
-		if (comp == null)
-		{
-			comp = go.AddComponent<T>();
-		}
-		comp.m_started = false;
-		comp.duration = duration;
-		comp.m_factor = 0f;
-		comp.m_amountPerDelta = Mathf.Abs(comp.amountPerDelta);
-		comp.style = Style.Once;
-		comp.enabled = true;
-		return comp;
-	}
 }
 
 public class TweenAlpha : UITweener

@@ -16,11 +16,6 @@ public class UISpriteAnimation : MonoBehaviour
 	string m_builtPrefix;
 	List<string> m_spriteNames = new List<string>();
 
-	public bool isPlaying
-	{
-		get { return m_active; }
-	}
-
 	void Start()
 	{
 		RebuildSpriteList();

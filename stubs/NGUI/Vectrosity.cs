@@ -38,8 +38,6 @@ namespace Vectrosity
 			vectorObject.AddComponent<MeshFilter>();
 		}
 
-		public Vector3[] points3 { get { return m_points3; } }
-
 		public static void SetCamera3D(Camera camera)
 		{
 			s_camera3D = camera;

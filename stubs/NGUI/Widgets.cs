@@ -14,26 +14,6 @@ public abstract class UIWidget : MonoBehaviour
 		set { color.a = value; }
 	}
 
-	// alpha as seen on screen: the widget's own times that of the panels above it
-	public float finalAlpha
-	{
-		get
-		{
-			float a = color.a;
-			Transform t = transform;
-			while (t != null)
-			{
-				UIPanel panel = t.GetComponent<UIPanel>();
-				if (panel != null)
-				{
-					a *= panel.alpha;
-				}
-				t = t.parent;
-			}
-			return a;
-		}
-	}
-
 	public virtual Material material
 	{
 		get { return m_material; }
@@ -115,7 +95,6 @@ public class UIFilledSprite : UISprite
 	}
 
 	public FillDirection fillDirection = FillDirection.Radial360;
-	public bool invert;
 }
 
 public class UILabel : UIWidget
@@ -157,7 +136,6 @@ public class UITexture : UIWidget
 // a bitmap font prefab; the labels only keep a reference to it
 public class UIFont : MonoBehaviour
 {
-	public UIFont replacement;
 }
 
 // a sprite atlas prefab: the sprite names it holds (and, when given, their pixel sizes "w,h" in spriteSizes, same order)

@@ -90,17 +90,6 @@ namespace UnityEngine
 			m_states.Add(new AnimationState(this, clip, newName));
 		}
 
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = this[name];
-			return s != null ? s.clip : null;
-		}
-
-		public int GetClipCount()
-		{
-			return States().Count;
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return States().ToArray().GetEnumerator();
@@ -119,12 +108,6 @@ namespace UnityEngine
 				}
 				return false;
 			}
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = this[name];
-			return s != null && s.IsRunning();
 		}
 
 		public bool Play()
@@ -174,15 +157,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
-			{
-				s.m_playing = false;
-			}
-		}
-
 		internal override void EngineAwake()
 		{
 			if (m_playAutomatically && m_clip != null)
@@ -211,40 +185,9 @@ namespace UnityEngine
 			m_wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : animation.wrapMode;
 		}
 
-		public string name
-		{
-			get { return m_name; }
-			set { m_name = value; }
-		}
-
-		public AnimationClip clip
-		{
-			get { return m_clip; }
-		}
-
 		public float length
 		{
 			get { return m_clip.length; }
-		}
-
-		public WrapMode wrapMode
-		{
-			get { return m_wrapMode; }
-			set { m_wrapMode = value; }
-		}
-
-		public bool enabled
-		{
-			get { return m_playing; }
-			set
-			{
-				if (value && !m_playing)
-				{
-					m_baseTime = time;
-					m_since = Time.time;
-				}
-				m_playing = value;
-			}
 		}
 
 		// changing the speed keeps the time reached so far
@@ -267,12 +210,6 @@ namespace UnityEngine
 				m_baseTime = value;
 				m_since = Time.time;
 			}
-		}
-
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 1f; }
-			set { time = value * length; }
 		}
 
 		internal void Start()

@@ -1,17 +1,8 @@
 // Stand-in for UnityEngine.Application (Unity engine): paths set by the host; level loads handed to EngineHost.LevelLoader
 // on the next frame; Quit only raises EngineHost.QuitRequested (and sends OnApplicationQuit); OpenURL and
-// CaptureScreenshot keep what they were given (lastOpenedURL, lastScreenshotName) and do nothing else.
+// CaptureScreenshot keep what they were given (lastOpenedURL) and do nothing else.
 namespace UnityEngine
 {
-	public enum RuntimePlatform
-	{
-		OSXEditor,
-		OSXPlayer,
-		WindowsPlayer,
-		WindowsEditor,
-		IPhonePlayer,
-		Android
-	}
 
 	public static class Application
 	{
@@ -47,39 +38,9 @@ namespace UnityEngine
 			set { s_targetFrameRate = value; }
 		}
 
-		public static RuntimePlatform platform
-		{
-			get { return RuntimePlatform.Android; }
-		}
-
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
-		public static string loadedLevelName
-		{
-			get { return s_loadedLevelName; }
-		}
-
 		public static string lastOpenedURL
 		{
 			get { return s_lastOpenedURL; }
-		}
-
-		public static string lastScreenshotName
-		{
-			get { return s_lastScreenshotName; }
-		}
-
-		public static void LoadLevel(string name)
-		{
-			EngineHost.QueueLevelLoad(name, false);
-		}
-
-		public static void LoadLevelAdditive(string name)
-		{
-			EngineHost.QueueLevelLoad(name, true);
 		}
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
@@ -133,34 +94,14 @@ namespace UnityEngine
 			System.Console.Out.WriteLine(message == null ? "Null" : message.ToString());
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Log("[Warning] " + message);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
-		}
-
 		public static void LogError(object message)
 		{
 			Log("[Error] " + message);
-		}
-
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
-		}
-
-		public static void LogException(System.Exception exception)
-		{
-			Log("[Exception] " + exception);
 		}
 	}
 }

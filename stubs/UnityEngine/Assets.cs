@@ -23,11 +23,6 @@ namespace UnityEngine
 		{
 			get { return Encoding.UTF8.GetString(m_bytes); }
 		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes; }
-		}
 	}
 
 	public class Texture : Object
@@ -75,10 +70,6 @@ namespace UnityEngine
 			m_width = 8;
 			m_height = 8;
 			return false;
-		}
-
-		public void Apply()
-		{
 		}
 
 		// the bytes it was given, else a blank (transparent) PNG of its size
@@ -211,12 +202,6 @@ namespace UnityEngine
 		{
 			get { return m_mainTextureOffset; }
 			set { m_mainTextureOffset = value; }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return m_mainTextureScale; }
-			set { m_mainTextureScale = value; }
 		}
 
 		public void SetColor(string propertyName, Color color)

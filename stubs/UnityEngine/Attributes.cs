@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's attributes (Unity engine): RequireComponent (GameObject.AddComponent and prefab loading add the
-// required components), and the editor's SerializeField, HideInInspector, ExecuteInEditMode, AddComponentMenu (markers only).
+// required components).
 using System;
 
 namespace UnityEngine
@@ -14,43 +14,6 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent)
 		{
 			m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
-		}
-	}
-
-	// marks a private field Unity keeps in prefabs and copies; here Instantiate copies every field not [NonSerialized] anyway
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public AddComponentMenu(string menuName)
-		{
 		}
 	}
 }

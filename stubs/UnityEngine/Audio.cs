@@ -6,10 +6,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		private AudioClip m_clip;
-		private float m_volume = 1f;
 		private float m_pitch = 1f;
 		private bool m_loop;
-		private bool m_mute;
 		private bool m_playOnAwake = true;
 		[System.NonSerialized]
 		private bool m_playing;
@@ -28,12 +26,6 @@ namespace UnityEngine
 			set { m_clip = value; }
 		}
 
-		public float volume
-		{
-			get { return m_volume; }
-			set { m_volume = value < 0f ? 0f : (value > 1f ? 1f : value); }
-		}
-
 		public float pitch
 		{
 			get { return m_pitch; }
@@ -44,12 +36,6 @@ namespace UnityEngine
 		{
 			get { return m_loop; }
 			set { m_loop = value; }
-		}
-
-		public bool mute
-		{
-			get { return m_mute; }
-			set { m_mute = value; }
 		}
 
 		public bool playOnAwake
@@ -130,15 +116,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void UnPause()
-		{
-			if (m_playing && m_paused)
-			{
-				m_startReal = Time.realtimeSinceStartup - m_pausedAt;
-				m_paused = false;
-			}
-		}
-
 		public void PlayOneShot(AudioClip clip)
 		{
 			PlayOneShot(clip, 1f);
@@ -163,19 +140,5 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		private static float s_volume = 1f;
-		private static bool s_pause;
-
-		public static float volume
-		{
-			get { return s_volume; }
-			set { s_volume = value; }
-		}
-
-		public static bool pause
-		{
-			get { return s_pause; }
-			set { s_pause = value; }
-		}
 	}
 }

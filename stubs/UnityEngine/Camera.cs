@@ -17,7 +17,6 @@ namespace UnityEngine
 		private int m_cullingMask = -1;
 		private Rect m_rect = new Rect(0f, 0f, 1f, 1f);
 		private float m_aspect = -1f;
-		private Color m_backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		// the first enabled camera tagged MainCamera, else the first enabled camera
 		public static Camera main
@@ -102,19 +101,6 @@ namespace UnityEngine
 			set { m_cullingMask = value; }
 		}
 
-		public Color backgroundColor
-		{
-			get { return m_backgroundColor; }
-			set { m_backgroundColor = value; }
-		}
-
-		// the part of the screen it draws to, 0..1
-		public Rect rect
-		{
-			get { return m_rect; }
-			set { m_rect = value; }
-		}
-
 		public Rect pixelRect
 		{
 			get
@@ -125,16 +111,6 @@ namespace UnityEngine
 			{
 				m_rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height);
 			}
-		}
-
-		public float pixelWidth
-		{
-			get { return pixelRect.width; }
-		}
-
-		public float pixelHeight
-		{
-			get { return pixelRect.height; }
 		}
 
 		// width over height of the pixel rect, unless set
@@ -150,11 +126,6 @@ namespace UnityEngine
 				return r.height > 0f ? r.width / r.height : 1f;
 			}
 			set { m_aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_aspect = -1f;
 		}
 
 		// ---- projection

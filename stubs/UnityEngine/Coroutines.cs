@@ -44,12 +44,6 @@ namespace UnityEngine
 		{
 			get { return m_done ? 1f : 0f; }
 		}
-
-		public bool allowSceneActivation
-		{
-			get { return true; }
-			set { }
-		}
 	}
 
 	// no network here: every request is over at once, with an error

@@ -4,7 +4,7 @@
 //   Reset()                      destroys every scene object (OnDisable/OnDestroy sent), clears Time, Input, Invoke calls,
 //                                coroutines, pending destroys and level loads, the Resources cache, QuitRequested, LastException
 //   Step(float deltaTime)        one frame: level loads asked for last frame (LevelLoader), Start for new behaviours, Update,
-//                                Invoke/InvokeRepeating calls, coroutines, LateUpdate, OnGUI, trigger/collision messages, Destroy
+//                                Invoke calls, coroutines, LateUpdate, OnGUI, trigger/collision messages, Destroy
 //                                calls that are due. Time.deltaTime = deltaTime * timeScale; Time.time, realtimeSinceStartup
 //                                (unscaled), frameCount advance. Awake/OnEnable run at once when an object is created or activated.
 //   Run(float seconds, float fps = 30f)   Step(1/fps) repeatedly
@@ -591,16 +591,6 @@ namespace UnityEngine
 			call.m_time = Time.time + time;
 			call.m_repeat = repeat;
 			s_invokes.Add(call);
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			s_invokes.RemoveAll(delegate(InvokeCall c) { return c.m_owner == owner && (method == null || c.m_method == method); });
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_invokes.Exists(delegate(InvokeCall c) { return c.m_owner == owner && c.m_method == method; });
 		}
 
 		private static void RunInvokes()

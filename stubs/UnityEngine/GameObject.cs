@@ -24,14 +24,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		// inScene false: a prefab template or a copy being built
 		internal GameObject(string name, bool inScene)
 		{
@@ -190,32 +182,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		// by the component's class name
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-			{
-				if (!c.m_destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_components)
-			{
-				if (type.IsInstanceOfType(c) && !c.m_destroyed)
-				{
-					list.Add(c);
-				}
-			}
-			return list.ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -235,13 +201,6 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			List<Component> list = new List<Component>();
-			CollectInChildren(type, false, list);
-			return list.Count > 0 ? list[0] : null;
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -257,18 +216,6 @@ namespace UnityEngine
 				result[i] = (T)(object)list[i];
 			}
 			return result;
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> list = new List<Component>();
-			CollectInChildren(type, includeInactive, list);
-			return list.ToArray();
 		}
 
 		// depth first, this object first; inactive objects skipped unless asked for
@@ -325,16 +272,6 @@ namespace UnityEngine
 
 		// ---- messages
 
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			SendMessage(methodName, null, options);
@@ -347,47 +284,6 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = Broadcast(methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		private bool Broadcast(string methodName, object parameter)
-		{
-			if (!activeInHierarchy)
-			{
-				return false;
-			}
-			bool received = EngineHost.SendToObject(this, methodName, parameter);
-			foreach (Transform child in m_transform.m_children.ToArray())
-			{
-				if (child.gameObject.Broadcast(methodName, parameter))
-				{
-					received = true;
-				}
-			}
-			return received;
 		}
 
 		// ---- finding in the scene
@@ -442,19 +338,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineHost.SceneObjects())
-			{
-				if (go.activeInHierarchy && go.m_tag == tag)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
 		}
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input (Unity engine): keys, mouse and touches as EngineHost was told them. A key or button that
-// went down (or up) since the last frame reports GetKeyDown (GetKeyUp) during the next frame.
+// went down (or up) since the last frame reports GetKeyDown or GetMouseButtonDown (GetMouseButtonUp) during the next frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,19 +25,9 @@ namespace UnityEngine
 			return s_down.Contains((int)key);
 		}
 
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return s_up.Contains((int)key);
-		}
-
 		public static bool anyKey
 		{
 			get { return s_held.Count > 0; }
-		}
-
-		public static bool anyKeyDown
-		{
-			get { return s_down.Count > 0; }
 		}
 
 		// mouse buttons are kept beside the keys as -1 - button
@@ -85,12 +75,6 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			return s_touches[index];
-		}
-
-		public static bool multiTouchEnabled
-		{
-			get { return s_multiTouchEnabled; }
-			set { s_multiTouchEnabled = value; }
 		}
 
 		// ---- fed by EngineHost

@@ -96,21 +96,6 @@ namespace UnityEngine
 		{
 			get { return m_collider; }
 		}
-
-		public GameObject gameObject
-		{
-			get { return m_collider.gameObject; }
-		}
-
-		public Transform transform
-		{
-			get { return m_collider.transform; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return m_collider.attachedRigidbody; }
-		}
 	}
 
 	public struct RaycastHit
@@ -140,23 +125,10 @@ namespace UnityEngine
 		{
 			get { return m_collider; }
 		}
-
-		public Transform transform
-		{
-			get { return m_collider != null ? m_collider.transform : null; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return m_collider != null ? m_collider.attachedRigidbody : null; }
-		}
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
-		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 
 		private class Contact
 		{
@@ -169,36 +141,11 @@ namespace UnityEngine
 
 		// ---- ray casts
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-		{
-			return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers);
-		}
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			RaycastHit[] hits = RaycastAll(ray, distance, layerMask);
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
-		}
-
-		public static bool Raycast(Ray ray, float distance, int layerMask)
-		{
-			return RaycastAll(ray, distance, layerMask).Length > 0;
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray)
-		{
-			return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray, float distance)
-		{
-			return RaycastAll(ray, distance, DefaultRaycastLayers);
 		}
 
 		// every hit within the distance, nearest first

@@ -252,7 +252,7 @@ namespace UnityEngine
 			{
 				return s.Trim() == "1" || bool.Parse(s.Trim());
 			}
-			if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Vector4) || type == typeof(Color) || type == typeof(Rect) || type == typeof(Quaternion))
+			if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color) || type == typeof(Rect) || type == typeof(Quaternion))
 			{
 				string[] parts = s.Split(',');
 				float[] f = new float[4];
@@ -267,10 +267,6 @@ namespace UnityEngine
 				if (type == typeof(Vector3))
 				{
 					return new Vector3(f[0], f[1], f[2]);
-				}
-				if (type == typeof(Vector4))
-				{
-					return new Vector4(f[0], f[1], f[2], f[3]);
 				}
 				if (type == typeof(Color))
 				{

@@ -44,18 +44,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Material[] materials
-		{
-			get { return new Material[] { material }; }
-			set { material = value != null && value.Length > 0 ? value[0] : null; }
-		}
-
-		public Material[] sharedMaterials
-		{
-			get { return new Material[] { m_sharedMaterial }; }
-			set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-		}
-
 		// world bounds of the local box (the mesh's, or the point at the pivot)
 		public Bounds bounds
 		{
@@ -65,28 +53,6 @@ namespace UnityEngine
 		internal virtual Bounds LocalBounds()
 		{
 			return new Bounds(new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
-		}
-
-		// enabled, on an active object, and inside the view of an enabled camera
-		public bool isVisible
-		{
-			get
-			{
-				if (!m_enabled || !gameObject.activeInHierarchy || !gameObject.m_inScene)
-				{
-					return false;
-				}
-				Vector3 c = bounds.center;
-				foreach (Camera cam in Camera.allCameras)
-				{
-					Vector3 v = cam.WorldToViewportPoint(c);
-					if (v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f && v.z >= cam.nearClipPlane && v.z <= cam.farClipPlane)
-					{
-						return true;
-					}
-				}
-				return false;
-			}
 		}
 	}
 
@@ -158,7 +124,6 @@ namespace UnityEngine
 		private static bool s_fog;
 		private static Color s_fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 		private static FogMode s_fogMode = (FogMode)3; // ExponentialSquared, Unity's default
-		private static float s_fogDensity = 0.01f;
 		private static float s_fogStartDistance;
 		private static float s_fogEndDistance = 300f;
 
@@ -178,12 +143,6 @@ namespace UnityEngine
 		{
 			get { return s_fogMode; }
 			set { s_fogMode = value; }
-		}
-
-		public static float fogDensity
-		{
-			get { return s_fogDensity; }
-			set { s_fogDensity = value; }
 		}
 
 		public static float fogStartDistance

@@ -21,11 +21,6 @@ namespace UnityEngine
 			return Load(path, typeof(Object));
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
-		}
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string key = path + "|" + systemTypeInstance.FullName;
@@ -162,71 +157,6 @@ namespace UnityEngine
 			}
 			asset.name = Path.GetFileName(path);
 			return asset;
-		}
-
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		// every asset in the folder and below
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			List<Object> list = new List<Object>();
-			string dir = FullPath(path);
-			if (!Directory.Exists(dir))
-			{
-				Object one = File.Exists(dir + ".prefab.xml") || HasTextFile(dir) ? Load(path, systemTypeInstance) : null;
-				if (one != null)
-				{
-					list.Add(one);
-				}
-				return list.ToArray();
-			}
-			string root = FullPath("");
-			List<string> files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
-			files.Sort(StringComparer.Ordinal);
-			foreach (string file in files)
-			{
-				string rel = file.Substring(root.Length).TrimStart('/', '\\').Replace('\\', '/');
-				string assetPath = null;
-				if (rel.EndsWith(".prefab.xml"))
-				{
-					assetPath = rel.Substring(0, rel.Length - ".prefab.xml".Length);
-				}
-				else
-				{
-					foreach (string ext in s_textExtensions)
-					{
-						if (rel.EndsWith(ext) && !File.Exists(FullPath(rel.Substring(0, rel.Length - ext.Length)) + ".prefab.xml"))
-						{
-							assetPath = rel.Substring(0, rel.Length - ext.Length);
-						}
-					}
-				}
-				if (assetPath == null)
-				{
-					continue;
-				}
-				Object asset = Load(assetPath, systemTypeInstance);
-				if (asset != null && systemTypeInstance.IsInstanceOfType(asset) && !list.Contains(asset))
-				{
-					list.Add(asset);
-				}
-			}
-			return list.ToArray();
-		}
-
-		private static bool HasTextFile(string full)
-		{
-			foreach (string ext in s_textExtensions)
-			{
-				if (File.Exists(full + ext))
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		// forgets the asset: the next Load gives a fresh one

@@ -21,11 +21,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
-		}
-
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (newParent == m_parent)
@@ -83,18 +78,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return m_children[index];
-		}
-
-		public bool IsChildOf(Transform other)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				if (t == other)
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		// a child by name, or a path "A/B" below this transform
@@ -162,12 +145,6 @@ namespace UnityEngine
 			set { m_localScale = value; }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_localRotation.eulerAngles; }
-			set { m_localRotation = Quaternion.Euler(value); }
-		}
-
 		// ---- world values
 
 		public Vector3 position
@@ -180,12 +157,6 @@ namespace UnityEngine
 		{
 			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set { m_localRotation = m_parent == null ? value : Inverse(m_parent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale
@@ -207,11 +178,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.LookRotation(value); }
 		}
 
-		public Vector3 right
-		{
-			get { return rotation * new Vector3(1f, 0f, 0f); }
-		}
-
 		public Vector3 up
 		{
 			get { return rotation * new Vector3(0f, 1f, 0f); }
@@ -223,11 +189,6 @@ namespace UnityEngine
 		{
 			Vector3 local = m_localRotation * new Vector3(p.x * m_localScale.x, p.y * m_localScale.y, p.z * m_localScale.z) + m_localPosition;
 			return m_parent == null ? local : m_parent.TransformPoint(local);
-		}
-
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 p)
@@ -242,17 +203,7 @@ namespace UnityEngine
 			return rotation * direction;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Inverse(rotation) * direction;
-		}
-
 		// ---- moving
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
 
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
@@ -262,11 +213,6 @@ namespace UnityEngine
 		public void Translate(float x, float y, float z)
 		{
 			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
 		}
 
 		public void Rotate(Vector3 eulerAngles)
@@ -287,11 +233,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z), Space.Self);
-		}
-
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 dir = worldPosition - position;
@@ -299,11 +240,6 @@ namespace UnityEngine
 			{
 				rotation = Quaternion.LookRotation(dir);
 			}
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position);
 		}
 
 		internal static Quaternion Inverse(Quaternion q)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box by center and extents; ray and box tests for Physics.
+// Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box by center and extents.
 using System;
 
 namespace UnityEngine
@@ -24,109 +24,6 @@ namespace UnityEngine
 		{
 			m_Extents = (max - min) * 0.5f;
 			m_Center = min + m_Extents;
-		}
-
-		public void Encapsulate(Vector3 point)
-		{
-			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		}
-
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-
-		public void Expand(float amount)
-		{
-			m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 olo = bounds.min;
-			Vector3 ohi = bounds.max;
-			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-		}
-
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// slab test; distance is along the ray from its origin (0 when the origin is inside)
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 o = ray.origin;
-			Vector3 d = ray.direction;
-			double tmin = double.NegativeInfinity;
-			double tmax = double.PositiveInfinity;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1E-12)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i])
-					{
-						distance = 0f;
-						return false;
-					}
-				}
-				else
-				{
-					double t1 = (lo[i] - o[i]) / (double)d[i];
-					double t2 = (hi[i] - o[i]) / (double)d[i];
-					if (t1 > t2)
-					{
-						double t = t1;
-						t1 = t2;
-						t2 = t;
-					}
-					if (t1 > tmin)
-					{
-						tmin = t1;
-					}
-					if (t2 < tmax)
-					{
-						tmax = t2;
-					}
-					if (tmin > tmax)
-					{
-						distance = 0f;
-						return false;
-					}
-				}
-			}
-			if (tmax < 0.0)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = (float)Math.Max(tmin, 0.0);
-			return true;
 		}
 
 		public static bool operator ==(Bounds lhs, Bounds rhs)

@@ -17,8 +17,6 @@ namespace UnityEngine
 			m_layerNames[9] = "Map";
 		}
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask)
 		{
 			return mask.m_Mask;
@@ -42,29 +40,6 @@ namespace UnityEngine
 				}
 			}
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= m_layerNames.Length || m_layerNames[layer] == null)
-			{
-				return "";
-			}
-			return m_layerNames[layer];
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			for (int i = 0; i < layerNames.Length; i++)
-			{
-				int layer = NameToLayer(layerNames[i]);
-				if (layer != -1)
-				{
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
 		}
 	}
 }

@@ -34,14 +34,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
-		}
-
 		public static float Dot(Quaternion a, Quaternion b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -53,25 +45,6 @@ namespace UnityEngine
 			float half = angle * Mathf.Deg2Rad * 0.5f;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-		}
-
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			if (q.w < 0f)
-			{
-				q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			}
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(Math.Max(0.0, 1.0 - q.w * q.w));
-			if (s < 1E-04f)
-			{
-				axis = Vector3.right;
-			}
-			else
-			{
-				axis = new Vector3(q.x / s, q.y / s, q.z / s);
-			}
 		}
 
 		public static Quaternion Euler(float x, float y, float z)
@@ -141,18 +114,6 @@ namespace UnityEngine
 			return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
 		}
 
-		public Quaternion normalized { get { return Normalize(this); } }
-
-		public static Quaternion Inverse(Quaternion rotation)
-		{
-			float d = Dot(rotation, rotation);
-			if (d < Mathf.Epsilon)
-			{
-				return rotation;
-			}
-			return new Quaternion(-rotation.x / d, -rotation.y / d, -rotation.z / d, rotation.w / d);
-		}
-
 		public static float Angle(Quaternion a, Quaternion b)
 		{
 			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
@@ -217,11 +178,6 @@ namespace UnityEngine
 			return Normalize(q);
 		}
 
-		internal static Quaternion FromMatrixColumns(Vector3 r, Vector3 u, Vector3 f)
-		{
-			return FromAxes(r, u, f);
-		}
-
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
 		{
 			Vector3 a = fromDirection.normalized;
@@ -242,11 +198,6 @@ namespace UnityEngine
 			}
 			Vector3 c = Vector3.Cross(a, b);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -272,16 +223,6 @@ namespace UnityEngine
 				kb = (float)Math.Sin(t * angle) / s;
 			}
 			return Normalize(new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb));
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
 		}
 
 		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
@@ -322,16 +263,6 @@ namespace UnityEngine
 			res.y = (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z;
 			res.z = (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z;
 			return res;
-		}
-
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return Dot(lhs, rhs) > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public override bool Equals(object other)

@@ -41,42 +41,5 @@ namespace UnityEngine
 			}
 			return min;
 		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double angle = m_random.NextDouble() * System.Math.PI * 2.0;
-				double r = System.Math.Sqrt(m_random.NextDouble());
-				return new Vector2((float)(System.Math.Cos(angle) * r), (float)(System.Math.Sin(angle) * r));
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				return onUnitSphere * (float)System.Math.Pow(m_random.NextDouble(), 1.0 / 3.0);
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				double z = m_random.NextDouble() * 2.0 - 1.0;
-				double angle = m_random.NextDouble() * System.Math.PI * 2.0;
-				double r = System.Math.Sqrt(1.0 - z * z);
-				return new Vector3((float)(r * System.Math.Cos(angle)), (float)(r * System.Math.Sin(angle)), (float)z);
-			}
-		}
-
-		public static Quaternion rotation
-		{
-			get
-			{
-				return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-			}
-		}
 	}
 }
