@@ -1,5 +1,5 @@
 // The host's part of the start: what Unity's player does for the game.
-// It sets the paths, loads scenes (a scene is the list of prefabs in Resources/Scenes/<name>.txt),
+// It sets the paths, loads scenes (a scene is the list of prefabs in example/Scenes/<name>.txt),
 // runs frames at 30 per second and turns the typed input lines into touches, keys and taps.
 using System;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ public class GameHost
 
 	public static void LoadScene(string name)
 	{
-		string list = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Scenes/" + name + ".txt"));
+		string list = File.ReadAllText(Path.Combine(Application.dataPath, "../../example/Scenes/" + name + ".txt"));
 		foreach (string line in list.Split('\n'))
 		{
 			string path = line.Trim();

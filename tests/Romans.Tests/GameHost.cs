@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Romans.Tests
 {
-	// The host's part for tests, as example/ does it: a scene is the list of prefabs in Resources/Scenes/<name>.txt,
+	// The host's part for tests, as example/ does it: a scene is the list of prefabs in example/Scenes/<name>.txt,
 	// frames run at 30 per second, and a tap on a named NGUI button goes through UICamera.Click.
 	public static class GameHost
 	{

@@ -13,7 +13,6 @@ public class SpawnManager
 {
 	public class EnqueuedWave
 	{
-		public string m_file;
 		public string m_id;
 		public WaveProperties m_properties;
 		public WAVE_STATE m_state;
@@ -311,7 +310,6 @@ public class SpawnManager
 		WaveProperties properties = PropertiesManager.GetWaveProperties(file);
 
 		EnqueuedWave wave = new EnqueuedWave();
-		wave.m_file = file;
 		wave.m_id = GetWaveId(file, properties);
 		wave.m_properties = properties;
 		wave.m_state = WAVE_STATE.ENQUEUED;

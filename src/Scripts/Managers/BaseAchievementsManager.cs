@@ -4,11 +4,8 @@ using UnityEngine;
 // GameManager adds the platform's one (AndroidAchievementsManager) and calls Init; the main menu's Google button calls Show.
 public class BaseAchievementsManager : MonoBehaviour
 {
-	protected bool m_initialised = false;
-
 	public virtual void Init()
 	{
-		m_initialised = true;
 	}
 
 	public virtual void Show()
