@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 namespace Romans.Tests
@@ -28,16 +27,7 @@ namespace Romans.Tests
 		// Starts the game from its first scene as a new process would, with the profile kept in persistentPath
 		public static void Start(string persistentPath)
 		{
-			// The game's static state as a new process has it (what loading a profile and the settings does not set again)
-			ProfileWorld.FreshProcess();
-			PlayerData.m_socialNetworksEnabled = true;
-			GameSettings.NOTIFICATIONS.Clear();
-			GameManager.DEBUG_ENABLED = false;
-			typeof(StringManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			GameManager.instance = null;
-			MenuManager.instance = null;
-			I18NManager.instance = null;
-
+			ProfileWorld.NewProcess();
 			global::GameHost.Start(persistentPath);
 		}
 

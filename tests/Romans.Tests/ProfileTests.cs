@@ -21,11 +21,7 @@ namespace Romans.Tests
 			Directory.CreateDirectory(persistent);
 			Application.persistentDataPath = persistent;
 
-			FreshProcess();
-			GameManager.instance = null;
-			MenuManager.instance = null;
-			GameSettings.NOTIFICATIONS.Clear();
-			typeof(StringManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			NewProcess();
 
 			new GameObject("FileManager").AddComponent<FileManager>();
 			return persistent;
@@ -35,11 +31,7 @@ namespace Romans.Tests
 		public static void Finish(string persistent)
 		{
 			EngineHost.Reset();
-			FreshProcess();
-			GameManager.instance = null;
-			MenuManager.instance = null;
-			GameSettings.NOTIFICATIONS.Clear();
-			typeof(StringManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			NewProcess();
 			try
 			{
 				Directory.Delete(persistent, true);
@@ -47,6 +39,19 @@ namespace Romans.Tests
 			catch (IOException)
 			{
 			}
+		}
+
+		// The game's static state as a new process has it (what loading a profile and the settings does not set again)
+		public static void NewProcess()
+		{
+			FreshProcess();
+			PlayerData.m_socialNetworksEnabled = true;
+			GameSettings.NOTIFICATIONS.Clear();
+			GameManager.DEBUG_ENABLED = false;
+			typeof(StringManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			GameManager.instance = null;
+			MenuManager.instance = null;
+			I18NManager.instance = null;
 		}
 
 		// The profile's lists as a process that has not loaded a profile yet has them (PlayerData.Load appends to them).
