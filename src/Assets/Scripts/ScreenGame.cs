@@ -911,6 +911,7 @@ public class ScreenGame : MenuScreen
     public void DaZhaoChongNeng(bool IsChongNeng = true)
     {
         m_state = m_lastState;
+        Time.timeScale = 1;
 
         if (IsChongNeng)
         {

@@ -301,6 +301,7 @@ public class BattleManager : MonoBehaviour
 				m_spawnRateRiseTime			= GameSettings.m_finalWaveTime / ( m_battles[ m_currentBattle ].EndSpawnRate - m_battles[ m_currentBattle ].StartSpawnRate);
 				
 				m_totalBattleTimer			= 0.0f;
+				m_difficultyLastRiseTimeStamp = m_enemiesCurrentSpeedLastRiseTimeStamp = m_minCapacityLastRiseTimeStamp = m_maxCapacityLastRiseTimeStamp = m_spawnRateLastRiseTimeStamp = Time.time;
 
 				m_spawner.SetDifficulty(m_difficulty, m_spawnRate, m_battles[m_currentBattle].StartMinCapacity, m_battles[m_currentBattle].StartMaxCapacity, m_enemiesCurrentSpeed);
 				m_spawner.EnableSpawning();
