@@ -217,6 +217,8 @@ namespace Romans.Tests
 		[Fact]
 		public void BattleStarts_StartOsf_WeaponsReady()
 		{
+			// a minute in the menus first: the battle's clocks start with it
+			GameHost.Wait(60f);
 			GameManager.instance.EnterGameScene(1);
 			GameHost.Wait(0.7f);
 
@@ -233,8 +235,16 @@ namespace Romans.Tests
 			Assert.Equal("100", HudPart("LabelHealth").GetComponent<UILabel>().text);
 
 			Assert.True(GameHost.RunUntil(delegate() { return Battle.State == BattleManager.BattleState.ACTIVE; }, 3f));
-			GameHost.Wait(FRAME);
+			GameHost.Wait(1f);
 			Assert.Equal(ScreenGame.State.IDLE, Hud.m_state);
+
+			// battle 1 ramps from difficulty 1, 5 waves a minute, 2 to 5 enemies, speed 1 (Battles1.xml)
+			SpawnManager spawner = Battle.m_spawner;
+			Assert.Equal(1, Battle.m_difficulty);
+			Assert.Equal(5f, spawner.m_wave_spawnrate);
+			Assert.Equal(2, spawner.m_enemies_count_range.min);
+			Assert.Equal(5, spawner.m_enemies_count_range.max);
+			Assert.Equal(1f, Battle.m_enemiesCurrentSpeed);
 			Assert.True(GameHost.RunUntil(delegate() { return Battle.m_spawner.m_enemies.Count > 0; }, 10f));
 		}
 
@@ -268,12 +278,18 @@ namespace Romans.Tests
 		[Fact]
 		public void Swipe_FiresChosenPower_SpendsMana()
 		{
+			PlayerData.m_fireUnlocked = true;
 			StartBattle(1);
 			EventManager.RaiseOnTutorialRefillMana();
 			float full = Player.m_weapon_ground.ammo;
 			Assert.True(full >= Player.m_weapon_ground.m_cost);
-			Assert.True(GameHost.Click("IceElementalButton"));
+
+			// fire chosen, then a tap on the ice button where it is on the screen chooses ice
+			Assert.Equal("FireElementalButton", TapHud("FireElementalButton").name);
+			Assert.Equal("mana_fire_small", HudPart("ManaIcons").GetComponent<UISprite>().spriteName);
+			Assert.Equal("IceElementalButton", TapHud("IceElementalButton").name);
 			Assert.Equal(GROUND_POWER_TYPE.WATER, Player.m_weapon_ground.currentType);
+			Assert.Equal("mana_ice_small", HudPart("ManaIcons").GetComponent<UISprite>().spriteName);
 
 			SwipeField(new Vector3(-3f, 0f, 12f), new Vector3(3f, 0f, 40f));
 
@@ -502,7 +518,8 @@ namespace Romans.Tests
 			// a new player (level 1) has ice only; fire chosen last time falls back to ice
 			Assert.False(PlayerData.m_fireUnlocked);
 			Player.m_weapon_ground.currentType = GROUND_POWER_TYPE.FIRE;
-			StartBattle(1);
+			PlayerData.m_currentBattle = 6;
+			StartBattle(6);
 			Assert.Equal(GROUND_POWER_TYPE.WATER, Player.m_weapon_ground.currentType);
 			Assert.True(Visible("FireLock") && Visible("EarthLock"));
 			Assert.False(Visible("IceLock"));
@@ -514,6 +531,15 @@ namespace Romans.Tests
 			Assert.False(PlayerData.m_fireUnlocked);
 			Assert.True(Visible("FireLock"));
 			Assert.Equal(1f, Time.timeScale);
+
+			// from battle 6 the big lightning without charges offers a refill: unpaid, the battle goes on
+			Assert.Equal(0, PlayerData.m_DaZhaoGeShu);
+			Assert.Equal("BigLightningButton", TapHud("BigLightningButton").name);
+			Assert.Equal(0, PlayerData.m_DaZhaoGeShu);
+			Assert.Equal(1f, Time.timeScale);
+			float clock = Battle.m_totalBattleTimer;
+			GameHost.Wait(0.5f);
+			Assert.True(Battle.m_totalBattleTimer > clock);
 
 			EventManager.RaiseOnTutorialRefillMana();
 			SwipeField(new Vector3(-3f, 0f, 12f), new Vector3(3f, 0f, 40f));
