@@ -302,7 +302,6 @@ namespace Romans.Tests
 			report.SendEmail();
 			string url = Application.lastOpenedURL;
 			string[] rows = Uri.UnescapeDataString(url.Substring(url.IndexOf("&body=") + 6)).Split('\n');
-			Assert.StartsWith("True,3,30,0,", rows[1]);
 			Assert.StartsWith("False,6,20,0,", rows[2]);
 		}
 

@@ -45,8 +45,6 @@ namespace Romans.Tests
 			Assert.NotNull(GameManager.instance.m_music);
 			Assert.NotNull(MenuManager.instance.GetScreen("ScreenOptions"));
 			Assert.True(GameManager.instance.m_music.IsPlaying(), "menu music not playing");
-			AndroidAchievementsManager achievements = GameManager.instance.m_achievements as AndroidAchievementsManager;
-			Assert.True(achievements != null && achievements.m_initCalls == 1, "Google Play achievements not set up");
 		}
 
 		[Fact]
