@@ -107,7 +107,6 @@ public class UIButtonMessage : MonoBehaviour
 	public GameObject target;
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
-	public bool includeChildren = false;
 
 	void OnHover(bool isOver)
 	{
@@ -151,18 +150,7 @@ public class UIButtonMessage : MonoBehaviour
 		{
 			target = gameObject;
 		}
-		if (includeChildren)
-		{
-			Transform[] transforms = target.GetComponentsInChildren<Transform>();
-			for (int i = 0; i < transforms.Length; i++)
-			{
-				transforms[i].gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-		else
-		{
-			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		}
+		target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
 

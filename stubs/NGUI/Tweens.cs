@@ -21,17 +21,12 @@ public abstract class UITweener : MonoBehaviour
 		PingPong
 	}
 
-	public delegate void OnFinished(UITweener tween);
-
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
 	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public GameObject eventReceiver;
-	public string callWhenFinished;
-	public OnFinished onFinished;
 
 	bool m_started = false;
 	float m_startTime = 0f;
@@ -119,14 +114,6 @@ public abstract class UITweener : MonoBehaviour
 		{
 			m_factor = Mathf.Clamp01(m_factor);
 			Sample(m_factor, true);
-			if (onFinished != null)
-			{
-				onFinished(this);
-			}
-			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
-			{
-				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
-			}
 			if ((m_factor == 1f && m_amountPerDelta > 0f) || (m_factor == 0f && m_amountPerDelta < 0f))
 			{
 				enabled = false;

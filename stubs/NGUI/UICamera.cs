@@ -9,11 +9,6 @@ public class UICamera : MonoBehaviour
 	public LayerMask eventReceiverMask = -1;
 	public float rangeDistance = -1f;
 
-	// the last raycast hit and where the last tap was
-	public static RaycastHit lastHit;
-	public static Vector2 lastTouchPosition = Vector2.zero;
-	public static Camera currentCamera;
-
 	static List<UICamera> m_list = new List<UICamera>();
 	static GameObject m_lastClicked;
 	static float m_lastClickTime = -10f;
@@ -109,7 +104,6 @@ public class UICamera : MonoBehaviour
 			}
 			if (found)
 			{
-				currentCamera = c;
 				hit = best;
 				return true;
 			}
@@ -121,13 +115,11 @@ public class UICamera : MonoBehaviour
 	// host: a finger taps the screen at this pixel; returns the object that got the click, or null
 	public static GameObject Tap(Vector2 screenPos)
 	{
-		lastTouchPosition = screenPos;
 		RaycastHit hit;
 		if (!Raycast(new Vector3(screenPos.x, screenPos.y, 0f), out hit))
 		{
 			return null;
 		}
-		lastHit = hit;
 		GameObject go = hit.collider.gameObject;
 		PressAndRelease(go);
 		return go;

@@ -1,6 +1,5 @@
-// Stand-in for the NGUI 2.x widgets (UIWidget, UISprite, UIFilledSprite, UILabel, UITexture, UIFont, UIAtlas):
+// Stand-in for the NGUI 2.x widgets (UIWidget, UISprite, UIFilledSprite, UILabel, UITexture, UIFont):
 // nothing is drawn; each keeps what it shows (sprite name, text, colour, alpha, fill) for the code and the host to read.
-using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UIWidget : MonoBehaviour
@@ -50,7 +49,6 @@ public abstract class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
-	public UIAtlas atlas;
 	public string spriteName;
 
 	float m_fillAmount = 1f;
@@ -59,27 +57,6 @@ public class UISprite : UIWidget
 	{
 		get { return m_fillAmount; }
 		set { m_fillAmount = Mathf.Clamp01(value); }
-	}
-
-	public override Material material
-	{
-		get { return atlas != null ? atlas.spriteMaterial : m_material; }
-		set { m_material = value; }
-	}
-
-	// the sprite's pixel size when the atlas knows it, else the whole-pixel snap
-	public override void MakePixelPerfect()
-	{
-		Vector2 size;
-		if (atlas != null && atlas.GetSpriteSize(spriteName, out size))
-		{
-			Transform t = transform;
-			Vector3 pos = t.localPosition;
-			t.localPosition = new Vector3(Mathf.Round(pos.x), Mathf.Round(pos.y), Mathf.Round(pos.z));
-			t.localScale = new Vector3(size.x, size.y, 1f);
-			return;
-		}
-		base.MakePixelPerfect();
 	}
 }
 
@@ -136,29 +113,4 @@ public class UITexture : UIWidget
 // a bitmap font prefab; the labels only keep a reference to it
 public class UIFont : MonoBehaviour
 {
-}
-
-// a sprite atlas prefab: the sprite names it holds (and, when given, their pixel sizes "w,h" in spriteSizes, same order)
-public class UIAtlas : MonoBehaviour
-{
-	public Material spriteMaterial;
-	public List<string> spriteNames = new List<string>();
-	public List<Vector2> spriteSizes = new List<Vector2>();
-
-	public List<string> GetListOfSprites()
-	{
-		return new List<string>(spriteNames);
-	}
-
-	public bool GetSpriteSize(string name, out Vector2 size)
-	{
-		int i = spriteNames.IndexOf(name);
-		if (i >= 0 && i < spriteSizes.Count)
-		{
-			size = spriteSizes[i];
-			return true;
-		}
-		size = Vector2.zero;
-		return false;
-	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public static class PlatformStore
 {
-	// Answers the activity's calls from now on (the game calls it when its store starts)
+	// Answers the activity's calls from now on (the host calls it when it starts the game, as the device has the service)
 	public static void Install()
 	{
 		AndroidJavaObject.CallHandler = OnCall;

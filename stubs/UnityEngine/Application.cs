@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Application (Unity engine): paths set by the host; level loads handed to EngineHost.LevelLoader
-// on the next frame; Quit only raises EngineHost.QuitRequested (and sends OnApplicationQuit); OpenURL and
-// CaptureScreenshot keep what they were given (lastOpenedURL) and do nothing else.
+// on the next frame; Quit only raises EngineHost.QuitRequested (and sends OnApplicationQuit); OpenURL keeps the URL it
+// was given (lastOpenedURL) and does nothing else; CaptureScreenshot does nothing.
 namespace UnityEngine
 {
 
@@ -12,7 +12,6 @@ namespace UnityEngine
 		private static int s_targetFrameRate = -1;
 		internal static string s_loadedLevelName = "";
 		private static string s_lastOpenedURL;
-		private static string s_lastScreenshotName;
 
 		public static string dataPath
 		{
@@ -61,14 +60,12 @@ namespace UnityEngine
 
 		public static void CaptureScreenshot(string filename)
 		{
-			s_lastScreenshotName = filename;
 		}
 
 		internal static void Reset()
 		{
 			s_loadedLevelName = "";
 			s_lastOpenedURL = null;
-			s_lastScreenshotName = null;
 			s_targetFrameRate = -1;
 		}
 	}

@@ -3,8 +3,6 @@
 // (0 for a placeholder), a material its colour, texture and shader, a mesh its vertices.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Text;
 
 namespace UnityEngine
@@ -45,7 +43,7 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		private byte[] m_png;
+		private byte[] m_png = new byte[0];
 
 		public Texture2D(int width, int height)
 		{
@@ -53,88 +51,17 @@ namespace UnityEngine
 			m_height = height;
 		}
 
-		// keeps the bytes; the size is read from a PNG header when there is one
+		// keeps the bytes it is given; true if there were any
 		public bool LoadImage(byte[] data)
 		{
-			if (data == null || data.Length == 0)
-			{
-				return false;
-			}
-			m_png = (byte[])data.Clone();
-			if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-			{
-				m_width = ReadInt(data, 16);
-				m_height = ReadInt(data, 20);
-				return true;
-			}
-			m_width = 8;
-			m_height = 8;
-			return false;
+			m_png = data != null ? (byte[])data.Clone() : new byte[0];
+			return m_png.Length > 0;
 		}
 
-		// the bytes it was given, else a blank (transparent) PNG of its size
+		// the bytes it holds
 		public byte[] EncodeToPNG()
 		{
-			if (m_png != null)
-			{
-				return (byte[])m_png.Clone();
-			}
-			MemoryStream raw = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Fastest, true))
-			{
-				byte[] row = new byte[1 + m_width * 4];
-				for (int y = 0; y < m_height; y++)
-				{
-					z.Write(row, 0, row.Length);
-				}
-			}
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			byte[] header = new byte[13];
-			WriteInt(header, 0, m_width);
-			WriteInt(header, 4, m_height);
-			header[8] = 8;
-			header[9] = 6;
-			WriteChunk(png, "IHDR", header);
-			WriteChunk(png, "IDAT", raw.ToArray());
-			WriteChunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		private static int ReadInt(byte[] b, int at)
-		{
-			return (b[at] << 24) | (b[at + 1] << 16) | (b[at + 2] << 8) | b[at + 3];
-		}
-
-		private static void WriteInt(byte[] b, int at, int v)
-		{
-			b[at] = (byte)(v >> 24);
-			b[at + 1] = (byte)(v >> 16);
-			b[at + 2] = (byte)(v >> 8);
-			b[at + 3] = (byte)v;
-		}
-
-		private static void WriteChunk(Stream s, string type, byte[] data)
-		{
-			byte[] len = new byte[4];
-			WriteInt(len, 0, data.Length);
-			s.Write(len, 0, 4);
-			byte[] body = new byte[4 + data.Length];
-			Encoding.ASCII.GetBytes(type, 0, 4, body, 0);
-			Array.Copy(data, 0, body, 4, data.Length);
-			s.Write(body, 0, body.Length);
-			uint crc = 0xffffffff;
-			foreach (byte b in body)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++)
-				{
-					crc = (crc & 1) != 0 ? 0xedb88320 ^ (crc >> 1) : crc >> 1;
-				}
-			}
-			byte[] c = new byte[4];
-			WriteInt(c, 0, (int)(crc ^ 0xffffffff));
-			s.Write(c, 0, 4);
+			return (byte[])m_png.Clone();
 		}
 	}
 

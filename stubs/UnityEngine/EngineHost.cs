@@ -14,7 +14,6 @@
 //   QuitRequested                set by Application.Quit (which also sends OnApplicationQuit)
 //   SetKey(KeyCode, bool down)   GetKey follows it; GetKeyDown/GetKeyUp are true during the next frame
 //   SetTouches(params Touch[]) / ClearTouches()     Input.touches / touchCount / GetTouch from the next call on
-//   SetMouse(Vector3 position, bool buttonDown)     Input.mousePosition, GetMouseButton(0), Down/Up edges next frame
 //   ScreenWidth / ScreenHeight   Screen.width/height (default 1280 x 800)
 //   PlaceInScene(GameObject prefab)  a copy of the prefab as a scene's object: it keeps the prefab's name (no "(Clone)")
 //                                when its Awake/OnEnable run (Instantiate names the copy "NAME(Clone)", as Unity does)
@@ -171,11 +170,6 @@ namespace UnityEngine
 		public static void ClearTouches()
 		{
 			Input.SetTouches(new Touch[0]);
-		}
-
-		public static void SetMouse(Vector3 position, bool buttonDown)
-		{
-			Input.SetMouse(position, buttonDown);
 		}
 
 		// ================= scene bookkeeping

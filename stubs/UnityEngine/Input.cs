@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input (Unity engine): keys, mouse and touches as EngineHost was told them. A key or button that
-// went down (or up) since the last frame reports GetKeyDown or GetMouseButtonDown (GetMouseButtonUp) during the next frame.
+// Stand-in for UnityEngine.Input (Unity engine): keys and touches as EngineHost was told them (no mouse: it rests at 0 with
+// no button down). A key that went down since the last frame reports GetKeyDown during the next frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -94,12 +94,6 @@ namespace UnityEngine
 			{
 				s_pendingUp.Add(key);
 			}
-		}
-
-		internal static void SetMouse(Vector3 position, bool buttonDown)
-		{
-			s_mousePosition = position;
-			SetButton(-1, buttonDown);
 		}
 
 		internal static void SetTouches(Touch[] touches)
