@@ -2,8 +2,8 @@ using UnityEngine;
 
 // The game's event hub: every system raises and listens to the game's events here, so that
 // screens, weapons, enemies and managers need no references to each other.
-// Each event has its delegate type, the static event, and a Raise method that calls the
-// subscribers (if there are any).
+// Each event has its delegate type, the static event, and, where the game raises it, a Raise
+// method that calls the subscribers (if there are any).
 public static class EventManager
 {
 	#region Start-up and session
@@ -21,14 +21,6 @@ public static class EventManager
 
 	public delegate void MandatoryUpdateEventHandler();
 	public static event MandatoryUpdateEventHandler OnMandatoryUpdate;
-
-	public static void RaiseOnMandatoryUpdate()
-	{
-		if (OnMandatoryUpdate != null)
-		{
-			OnMandatoryUpdate();
-		}
-	}
 
 	public delegate void GameLoadedEventHandler();
 	public static event GameLoadedEventHandler OnGameLoaded;
@@ -426,14 +418,6 @@ public static class EventManager
 	public delegate void LevelGameOverEventHandler(BattleManager battle);
 	public static event LevelGameOverEventHandler OnLevelGameOver;
 
-	public static void RaiseOnLevelGameOver(BattleManager battle)
-	{
-		if (OnLevelGameOver != null)
-		{
-			OnLevelGameOver(battle);
-		}
-	}
-
 	public delegate void BattleOverStatsUpdatedEventHandler(BattleManager battle, int battleIndex, bool won, bool leveledUp);
 	public static event BattleOverStatsUpdatedEventHandler OnBattleOverStatsUpdated;
 
@@ -447,14 +431,6 @@ public static class EventManager
 
 	public delegate void GameAbortedEventHandler();
 	public static event GameAbortedEventHandler OnGameAborted;
-
-	public static void RaiseOnGameAborted()
-	{
-		if (OnGameAborted != null)
-		{
-			OnGameAborted();
-		}
-	}
 
 	public delegate void DifficultyChangeEventHandler();
 	public static event DifficultyChangeEventHandler OnDifficultyChange;
@@ -524,14 +500,6 @@ public static class EventManager
 
 	public delegate void KillAllEnemiesEventHandler();
 	public static event KillAllEnemiesEventHandler OnKillAllEnemies;
-
-	public static void RaiseOnKillAllEnemies()
-	{
-		if (OnKillAllEnemies != null)
-		{
-			OnKillAllEnemies();
-		}
-	}
 
 	#endregion
 
@@ -764,35 +732,11 @@ public static class EventManager
 	public delegate void PlayerUpgradeWallEventHandler();
 	public static event PlayerUpgradeWallEventHandler OnPlayerUpgradeWall;
 
-	public static void RaiseOnPlayerUpgradeWall()
-	{
-		if (OnPlayerUpgradeWall != null)
-		{
-			OnPlayerUpgradeWall();
-		}
-	}
-
 	public delegate void PlayerUpgradeBallistaEventHandler(PLAYER_BALLISTA_PARTS part);
 	public static event PlayerUpgradeBallistaEventHandler OnPlayerUpgradeBallista;
 
-	public static void RaiseOnPlayerUpgradeBallista(PLAYER_BALLISTA_PARTS part)
-	{
-		if (OnPlayerUpgradeBallista != null)
-		{
-			OnPlayerUpgradeBallista(part);
-		}
-	}
-
 	public delegate void PlayerStatUpgradeSuccessEventHandler(UpgradeStat stat);
 	public static event PlayerStatUpgradeSuccessEventHandler OnPlayerStatUpgradeSuccess;
-
-	public static void RaiseOnPlayerStatUpgradeSuccess(UpgradeStat stat)
-	{
-		if (OnPlayerStatUpgradeSuccess != null)
-		{
-			OnPlayerStatUpgradeSuccess(stat);
-		}
-	}
 
 	public delegate void PlayerElementalUpgradeSuccessEventHandler();
 	public static event PlayerElementalUpgradeSuccessEventHandler OnPlayerElementalUpgradeSuccess;
@@ -856,35 +800,11 @@ public static class EventManager
 	public delegate void TutorialRefillLightningEventHandler();
 	public static event TutorialRefillLightningEventHandler OnTutorialRefillLightning;
 
-	public static void RaiseOnTutorialRefillLightning()
-	{
-		if (OnTutorialRefillLightning != null)
-		{
-			OnTutorialRefillLightning();
-		}
-	}
-
 	public delegate void ResetTutorialTriggersEventHandler();
 	public static event ResetTutorialTriggersEventHandler OnResetTutorialTriggers;
 
-	public static void RaiseOnResetTutorialTriggers()
-	{
-		if (OnResetTutorialTriggers != null)
-		{
-			OnResetTutorialTriggers();
-		}
-	}
-
 	public delegate void DisableTutorialsEventHandler();
 	public static event DisableTutorialsEventHandler OnDisableTutorials;
-
-	public static void RaiseOnDisableTutorials()
-	{
-		if (OnDisableTutorials != null)
-		{
-			OnDisableTutorials();
-		}
-	}
 
 	#endregion
 
@@ -996,14 +916,6 @@ public static class EventManager
 	public delegate void StoreGoldTransactionCancelledEventHandler(string id, string title, string price, string currency);
 	public static event StoreGoldTransactionCancelledEventHandler OnStoreGoldTransactionCancelled;
 
-	public static void RaiseOnStoreGoldTransactionCancelled(string id, string title, string price, string currency)
-	{
-		if (OnStoreGoldTransactionCancelled != null)
-		{
-			OnStoreGoldTransactionCancelled(id, title, price, currency);
-		}
-	}
-
 	public delegate void StoreCrystalsTransactionCompleteEventHandler(string id, string title, float price, string currency, bool success, string message, string source);
 	public static event StoreCrystalsTransactionCompleteEventHandler OnStoreCrystalsTransactionComplete;
 
@@ -1044,79 +956,23 @@ public static class EventManager
 	public delegate void DebugRefillManaEventHandler();
 	public static event DebugRefillManaEventHandler OnDebugRefillMana;
 
-	public static void RaiseOnDebugRefillMana()
-	{
-		if (OnDebugRefillMana != null)
-		{
-			OnDebugRefillMana();
-		}
-	}
-
 	public delegate void DebugUnlimitedManaEventHandler();
 	public static event DebugUnlimitedManaEventHandler OnDebugUnlimitedMana;
-
-	public static void RaiseOnDebugUnlimitedMana()
-	{
-		if (OnDebugUnlimitedMana != null)
-		{
-			OnDebugUnlimitedMana();
-		}
-	}
 
 	public delegate void DebugToggleGridEventHandler(bool show);
 	public static event DebugToggleGridEventHandler OnDebugToggleGrid;
 
-	public static void RaiseOnDebugToggleGrid(bool show)
-	{
-		if (OnDebugToggleGrid != null)
-		{
-			OnDebugToggleGrid(show);
-		}
-	}
-
 	public delegate void DebugForceEndDayEventHandler();
 	public static event DebugForceEndDayEventHandler OnDebugForceEndDay;
-
-	public static void RaiseOnDebugForceEndDay()
-	{
-		if (OnDebugForceEndDay != null)
-		{
-			OnDebugForceEndDay();
-		}
-	}
 
 	public delegate void DebugUpgradeWallEventHandler();
 	public static event DebugUpgradeWallEventHandler OnDebugUpgradeWall;
 
-	public static void RaiseOnDebugUpgradeWall()
-	{
-		if (OnDebugUpgradeWall != null)
-		{
-			OnDebugUpgradeWall();
-		}
-	}
-
 	public delegate void DebugUpgradeBallistaEventHandler(PLAYER_BALLISTA_PARTS part);
 	public static event DebugUpgradeBallistaEventHandler OnDebugUpgradeBallistaEventHandler;
 
-	public static void RaiseOnDebugUpgradeBallistaEventHandler(PLAYER_BALLISTA_PARTS part)
-	{
-		if (OnDebugUpgradeBallistaEventHandler != null)
-		{
-			OnDebugUpgradeBallistaEventHandler(part);
-		}
-	}
-
 	public delegate void DebugChangeGroundWeaponEventHandler(GROUND_POWER_TYPE current);
 	public static event DebugChangeGroundWeaponEventHandler OnDebugChangeGroundWeapon;
-
-	public static void RaiseOnDebugChangeGroundWeapon(GROUND_POWER_TYPE current)
-	{
-		if (OnDebugChangeGroundWeapon != null)
-		{
-			OnDebugChangeGroundWeapon(current);
-		}
-	}
 
 	public delegate void DebugChangeGroundWeaponSuccessEventHandler(GROUND_POWER_TYPE type);
 	public static event DebugChangeGroundWeaponSuccessEventHandler OnDebugChangeGroundWeaponSuccess;
