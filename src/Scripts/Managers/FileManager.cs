@@ -7,8 +7,7 @@ using System.Xml.Linq;
 using UnityEngine;
 
 // Gives the game its XML data files. GetFile("Player/Player") reads
-// Application.dataPath + "/Resources/Schemas/Player/Player.xml" and keeps the document; a file that
-// has changed on disk since (PlayerData.SaveToXML rewrites Schemas/Save.xml) is read again.
+// Application.dataPath + "/Resources/Schemas/Player/Player.xml" once and keeps the document by name.
 // StartLoading reads every file under Schemas and then raises EventManager.OnFileManagerReady.
 // The game runs offline: there is no server to fetch newer files from, so "online" is false.
 public class FileManager : MonoBehaviour
@@ -19,7 +18,6 @@ public class FileManager : MonoBehaviour
 	private const string EXTENSION = ".xml";
 
 	private Dictionary<string, XDocument> m_files = new Dictionary<string, XDocument>();
-	private Dictionary<string, DateTime> m_fileTimes = new Dictionary<string, DateTime>();
 	private bool m_loading = false;
 
 	void Awake()
@@ -43,19 +41,16 @@ public class FileManager : MonoBehaviour
 			return null;
 		}
 
+		XDocument doc;
+		if (m_files.TryGetValue(name, out doc))
+		{
+			return doc;
+		}
+
 		string path = GetPath(name);
 		if (!File.Exists(path))
 		{
-			m_files.Remove(name);
-			m_fileTimes.Remove(name);
 			return null;
-		}
-
-		DateTime writeTime = File.GetLastWriteTimeUtc(path);
-		XDocument doc;
-		if (m_files.TryGetValue(name, out doc) && m_fileTimes[name] == writeTime)
-		{
-			return doc;
 		}
 
 		try
@@ -69,7 +64,6 @@ public class FileManager : MonoBehaviour
 		}
 
 		m_files[name] = doc;
-		m_fileTimes[name] = writeTime;
 		return doc;
 	}
 

@@ -77,8 +77,8 @@ public class UserReport : MonoBehaviour
 		b.won = !battle.m_isLost;
 		b.battleIndex = battle.m_currentBattle;
 
-		int goldBonus = (battle.m_isLost || (!battle.m_battleIncremented && battle.m_currentBattle != 100)) ? 0 : ScoreManager.GetGoldBonusForBattle(battle.m_currentBattle - 1);
-		int crystalsBonus = (battle.m_isLost || (!battle.m_battleIncremented && battle.m_currentBattle != 100)) ? 0 : ScoreManager.GetCrystalsBonusForBattle(battle.m_currentBattle - 1);
+		int goldBonus = (battle.m_isLost) ? 0 : ScoreManager.GetGoldBonusForBattle(battle.m_currentBattle - 1);
+		int crystalsBonus = (battle.m_isLost) ? 0 : ScoreManager.GetCrystalsBonusForBattle(battle.m_currentBattle - 1);
 
 		b.goldEarned = battle.m_dayGoldGain + goldBonus;
 		b.crystalsEarned = crystalsBonus;

@@ -16,11 +16,6 @@ public class AchievementTracker
 		m_progress.Clear();
 
 		int count = reader.ReadInt32();
-		if (count < 0)
-		{
-			throw new InvalidDataException("Achievement count is negative: " + count);
-		}
-
 		for (int i = 0; i < count; i++)
 		{
 			string id = reader.ReadString();
