@@ -37,6 +37,8 @@ public class GameHost
 		Application.persistentDataPath = persistentPath;
 		Directory.CreateDirectory(persistentPath);
 		EngineHost.LevelLoader = LoadScene;
+		// the device's billing service (the activity's MainBuy) is there before the game starts
+		PlatformStore.Install();
 		LoadScene(FIRST_SCENE);
 	}
 

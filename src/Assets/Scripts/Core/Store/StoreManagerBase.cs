@@ -41,9 +41,6 @@ public class StoreManagerBase : MonoBehaviour
 	public void Awake()
 	{
 		m_instance = this;
-
-		// the platform store (billing service) answers the MainBuy calls
-		PlatformStore.Install();
 	}
 
 	public void Start()
