@@ -1,22 +1,19 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Romans.Tests
 {
-	// The spawner and the enemies, through the game's own code and data: Battles/Battles1, the wave files, Enemies/*,
-	// the enemy prefabs, NavigationGrid, ResourcePool and a PlayerManager with its wall (as BattleManager.LoadBattles
-	// builds them). Frames run as BattleManager drives them: the engine steps, then SpawnManager.Update.
+	// The spawner and the enemies, through the game's own code and data: the game starts from its first scene and
+	// battle 1 is entered as the map enters it; the scene's BattleManager runs the spawner every frame.
 	[Collection("Game")]
 	public class BattleSpawnTests : IDisposable
 	{
 		private const float FRAME = 1f / 30f;
 
 		private readonly string m_persistent;
-		private readonly List<BattleProperties> m_battles = new List<BattleProperties>();
+		private readonly BattleManager m_battle;
 		private readonly SpawnManager m_spawner;
 		private readonly PlayerManager m_player;
 
@@ -28,38 +25,23 @@ namespace Romans.Tests
 
 		public BattleSpawnTests()
 		{
-			EngineHost.Reset();
-			m_persistent = ProfileWorld.Start();
-			Application.dataPath = Path.Combine(GameHost.RepoRoot(), "src", "Assets");
-			PlayerData.CreateDefault();
-			ProfileWorld.LoadTables();
-			UnityEngine.Random.InitState(1234);
-
 			// Pooled entities of an earlier test went with its scene
 			ResourcePool.ClearPool();
-			Place("Scenes/Game/ArenaLocators");
-			Place("Scenes/Game/PooledObjects");
-
-			// As BattleManager.LoadBattles
-			XDocument doc = FileManager.m_instance.GetFile("Battles/Battles1");
-			foreach (XElement node in XMLHelper.GetElements("battles/battle", doc))
-			{
-				m_battles.Add(new BattleProperties(node));
-			}
-			NavigationGrid.FromXML(XMLHelper.GetElement("battles/arena", doc));
-			m_spawner = new SpawnManager();
-			m_spawner.FromXML(XMLHelper.GetElement("battles", doc));
-
-			GameObject battle = new GameObject("BattleManager");
-			battle.AddComponent<AudioSource>();
-			m_player = battle.AddComponent<PlayerManager>();
-			m_player.FromXML(XMLHelper.GetElement("player", FileManager.m_instance.GetFile("Player/Player")));
+			m_persistent = GameHost.NewProfileFolder();
+			Assert.True(GameHost.StartToMenu(m_persistent));
+			UnityEngine.Random.InitState(1234);
+			m_battle = UnityEngine.Object.FindObjectOfType(typeof(BattleManager)) as BattleManager;
+			m_spawner = m_battle.m_spawner;
+			m_player = m_battle.m_player;
 
 			EventManager.OnWaveStarted += OnWaveStarted;
 			EventManager.OnWaveEnded += OnWaveEnded;
 			EventManager.OnEnemyPickup += OnEnemyPickup;
 			EventManager.OnEnemyDie += OnEnemyDie;
 			EventManager.OnPlayerTakeDamage += OnPlayerTakeDamage;
+
+			GameManager.instance.EnterGameScene(1);
+			Assert.True(GameHost.RunUntil(delegate() { return m_battle.State == BattleManager.BattleState.IDLE_BEFORE_START; }, 2f));
 		}
 
 		public void Dispose()
@@ -69,9 +51,10 @@ namespace Romans.Tests
 			EventManager.OnEnemyPickup -= OnEnemyPickup;
 			EventManager.OnEnemyDie -= OnEnemyDie;
 			EventManager.OnPlayerTakeDamage -= OnPlayerTakeDamage;
-			EngineHost.Reset();
+			Exception thrown = EngineHost.LastException;
+			ProfileWorld.Finish(m_persistent);
 			ResourcePool.ClearPool();
-			try { Directory.Delete(m_persistent, true); } catch (IOException) { }
+			Assert.Null(thrown);
 		}
 
 		private void OnWaveStarted(string id) { m_wavesStarted.Add(id); }
@@ -79,45 +62,6 @@ namespace Romans.Tests
 		private void OnEnemyPickup(string pickup) { m_pickups.Add(pickup); }
 		private void OnEnemyDie(EnemyEntity enemy) { m_dead.Add(enemy); }
 		private void OnPlayerTakeDamage(int damage) { m_wallHits++; }
-
-		private static void Place(string prefab)
-		{
-			GameObject template = Resources.Load(prefab) as GameObject;
-			Assert.NotNull(template);
-			GameObject go = UnityEngine.Object.Instantiate(template) as GameObject;
-			go.name = template.name;
-		}
-
-		// Frames as BattleManager runs them in a battle
-		private void Run(float seconds)
-		{
-			int frames = (int)Math.Round(seconds / FRAME);
-			for (int i = 0; i < frames; i++)
-			{
-				EngineHost.Step(FRAME);
-				m_spawner.Update();
-				Assert.Null(EngineHost.LastException);
-			}
-		}
-
-		private bool RunUntil(Func<bool> done, float seconds)
-		{
-			int frames = (int)Math.Round(seconds / FRAME);
-			for (int i = 0; i < frames && !done(); i++)
-			{
-				EngineHost.Step(FRAME);
-				m_spawner.Update();
-				Assert.Null(EngineHost.LastException);
-			}
-			return done();
-		}
-
-		// The battle's start, as BattleManager.SetState(ACTIVE) does it, but with a free field
-		private void StartSpawning(int difficulty, float spawnRate, int minCapacity, int maxCapacity)
-		{
-			m_spawner.SetDifficulty(difficulty, spawnRate, minCapacity, maxCapacity, 1.0f);
-			m_spawner.EnableSpawning();
-		}
 
 		private static WaveProperties Wave(string id)
 		{
@@ -146,10 +90,16 @@ namespace Romans.Tests
 			return false;
 		}
 
+		// The battle begun at once with its own waves held back, and the wave of the test's choice on the field
 		private List<EnemyEntity> SpawnWave(string id, int count)
 		{
+			if (m_battle.State != BattleManager.BattleState.ACTIVE)
+			{
+				m_battle.SetState(BattleManager.BattleState.ACTIVE);
+				m_spawner.DisableSpawning();
+			}
 			m_spawner.SpawnWaveByID(id);
-			Assert.True(RunUntil(delegate() { return m_spawner.m_enemies.Count >= count; }, 5f), "wave " + id + " did not spawn");
+			Assert.True(GameHost.RunUntil(delegate() { return m_spawner.m_enemies.Count >= count; }, 5f), "wave " + id + " did not spawn");
 			return new List<EnemyEntity>(m_spawner.m_enemies);
 		}
 
@@ -166,16 +116,9 @@ namespace Romans.Tests
 		[Fact]
 		public void WavesSpawnByTheDifficultyAsItRises()
 		{
-			Assert.Equal(101, m_battles.Count);
-			BattleProperties first = m_battles[1];
-			Assert.Equal(1, first.MinDifficulty);
-			Assert.Equal(3, first.MaxDifficulty);
-			Assert.Equal("Waves/Final01", first.FinalWave);
-
-			StartSpawning(first.MinDifficulty, 60f, 0, 200);
-			Run(0.1f);
-
-			// The opening wave is mandatory at difficulty 1
+			// Battle 1 begins at difficulty 1 (of 1 to 3) with its mandatory opening wave
+			Assert.True(GameHost.RunUntil(delegate() { return m_battle.State == BattleManager.BattleState.ACTIVE; }, 3f));
+			Assert.Equal(1, m_spawner.m_difficulty);
 			Assert.Equal("1", m_wavesStarted[0]);
 			Assert.Equal(2, m_spawner.m_enemies.Count + m_spawner.m_enqueued_waves[0].m_pending.Count);
 			foreach (EnemyEntity enemy in m_spawner.m_enemies)
@@ -185,23 +128,35 @@ namespace Romans.Tests
 				Assert.Equal("Barbarian", enemy.m_name);
 			}
 
-			Run(8f);
-			Assert.True(m_wavesStarted.Count >= 4);
-			foreach (string id in m_wavesStarted)
+			// The player clears the field every second and the waves keep coming, of difficulty 1 until the battle raises it
+			int atOne = 0;
+			while (m_spawner.m_difficulty == 1)
 			{
-				Assert.True(HasDifficulty(Wave(id), 1), "wave " + id + " at difficulty 1");
+				Assert.True(m_battle.m_totalBattleTimer < 45f, "the battle did not raise the difficulty");
+				atOne = m_wavesStarted.Count;
+				KillAll();
+				GameHost.Wait(1f);
+			}
+			Assert.Equal(2, m_spawner.m_difficulty);
+			Assert.True(atOne >= 4);
+			for (int i = 0; i < atOne; i++)
+			{
+				Assert.True(HasDifficulty(Wave(m_wavesStarted[i]), 1), "wave " + m_wavesStarted[i] + " at difficulty 1");
 			}
 
-			// BattleManager raises the difficulty: from now on only the waves of difficulty 5
-			m_spawner.RaiseDifficulty(5);
+			// From now on only the waves of difficulty 2, some harder
 			int before = m_wavesStarted.Count;
-			Run(12f);
+			for (int second = 0; second < 12; second++)
+			{
+				KillAll();
+				GameHost.Wait(1f);
+			}
 			Assert.True(m_wavesStarted.Count - before >= 5);
 			bool harder = false;
 			for (int i = before; i < m_wavesStarted.Count; i++)
 			{
 				WaveProperties wave = Wave(m_wavesStarted[i]);
-				Assert.True(HasDifficulty(wave, 5), "wave " + m_wavesStarted[i] + " at difficulty 5");
+				Assert.True(HasDifficulty(wave, 2), "wave " + m_wavesStarted[i] + " at difficulty 2");
 				harder |= !HasDifficulty(wave, 1);
 			}
 			Assert.True(harder);
@@ -223,7 +178,7 @@ namespace Romans.Tests
 			List<EnemyEntity> barbarians = SpawnWave("2", 3);
 			int wallRow = NavigationGrid.m_grid_size.y - 1;
 
-			Assert.True(RunUntil(delegate()
+			Assert.True(GameHost.RunUntil(delegate()
 			{
 				foreach (EnemyEntity enemy in barbarians)
 				{
@@ -231,7 +186,7 @@ namespace Romans.Tests
 				}
 				return true;
 			}, 30f), "the barbarians did not reach the wall");
-			Run(1.5f);
+			GameHost.Wait(1.5f);
 
 			// They stand on their cells in front of the wall
 			foreach (EnemyEntity enemy in barbarians)
@@ -240,7 +195,7 @@ namespace Romans.Tests
 				Assert.True(Vector3.Distance(cell, enemy.transform.position) < 0.5f);
 			}
 
-			Run(5f);
+			GameHost.Wait(5f);
 			Assert.True(m_wallHits >= 6);
 			Assert.True(m_player.m_player_wall.m_currentHealth < health);
 			Assert.Equal(health - m_wallHits * 2, m_player.m_player_wall.m_currentHealth);
@@ -253,7 +208,7 @@ namespace Romans.Tests
 			List<EnemyEntity> archers = SpawnWave("8", 4);
 			int range = NavigationGrid.m_grid_size.y - 5;
 
-			Assert.True(RunUntil(delegate() { return m_wallHits >= 4; }, 40f), "the archers' arrows did not hit the wall");
+			Assert.True(GameHost.RunUntil(delegate() { return m_wallHits >= 4; }, 40f), "the archers' arrows did not hit the wall");
 
 			foreach (EnemyEntity enemy in archers)
 			{
@@ -270,7 +225,7 @@ namespace Romans.Tests
 			int health = m_player.m_player_wall.m_currentHealth;
 			List<EnemyEntity> berserkers = SpawnWave("5", 2);
 
-			Assert.True(RunUntil(delegate() { return m_spawner.m_enemies.Count == 0; }, 30f));
+			Assert.True(GameHost.RunUntil(delegate() { return m_spawner.m_enemies.Count == 0; }, 30f));
 			Assert.Equal(2, m_dead.Count);
 			Assert.Equal(health - 16, m_player.m_player_wall.m_currentHealth);
 			foreach (EnemyEntity enemy in berserkers)
@@ -296,7 +251,7 @@ namespace Romans.Tests
 			enemy.m_pickup_total_probability = 1.0f;
 
 			enemy.TakeDamage(100f, DamageType.ARROW);
-			Run(0.1f);
+			GameHost.Wait(0.1f);
 			Assert.Single(m_dead);
 			Assert.Same(enemy, m_dead[0]);
 			Assert.Equal(new[] { "gold" }, m_pickups.ToArray());
@@ -304,7 +259,7 @@ namespace Romans.Tests
 
 			// The body lingers, then goes back to the pool
 			Assert.True(enemy.m_is_alive);
-			Run(1.5f);
+			GameHost.Wait(1.5f);
 			Assert.False(enemy.m_is_alive);
 			Assert.Equal("PooledObjects", enemy.transform.parent.name);
 			Assert.DoesNotContain(enemy, m_spawner.m_enemies);
@@ -313,7 +268,7 @@ namespace Romans.Tests
 			EnemyEntity other = enemies[1];
 			other.m_pickup_total_probability = 0f;
 			other.TakeDamage(100f, DamageType.ARROW);
-			Run(1.5f);
+			GameHost.Wait(1.5f);
 			Assert.Single(m_pickups);
 			Assert.Empty(m_spawner.m_enemies);
 			Assert.Contains("1", m_wavesEnded);
@@ -328,7 +283,7 @@ namespace Romans.Tests
 		public void FireBurnsAnEnemyByPulsesUntilItGoesOut()
 		{
 			EnemyEntity enemy = SpawnWave("1", 1)[0];
-			Run(0.1f);
+			GameHost.Wait(0.1f);
 			float hitpoints = enemy.m_hitpoints;
 			Assert.Equal(0, EffectsOn(enemy));
 
@@ -338,15 +293,15 @@ namespace Romans.Tests
 			fire.m_firePulse = 0.5f;
 			enemy.ApplyBuff(fire);
 
-			Run(1.1f);
+			GameHost.Wait(1.1f);
 			Assert.Equal(hitpoints - 4f, enemy.m_hitpoints);
 			Assert.Equal(DamageType.ELEMENTAL_FIRE, enemy.m_last_damage_type);
 			Assert.Equal(1, EffectsOn(enemy));
 
-			Run(2f);
+			GameHost.Wait(2f);
 			Assert.Equal(hitpoints - 8f, enemy.m_hitpoints);
 			Assert.Equal(0, EffectsOn(enemy));
-			Run(1f);
+			GameHost.Wait(1f);
 			Assert.Equal(hitpoints - 8f, enemy.m_hitpoints);
 		}
 
@@ -354,7 +309,7 @@ namespace Romans.Tests
 		public void IceSlowsAnEnemyAndMayFreezeIt()
 		{
 			List<EnemyEntity> enemies = SpawnWave("1", 2);
-			Run(0.1f);
+			GameHost.Wait(0.1f);
 			EnemyEntity slowed = enemies[0];
 			EnemyEntity frozen = enemies[1];
 			float speed = slowed.m_speed;
@@ -375,14 +330,14 @@ namespace Romans.Tests
 			Vector3 place = frozen.transform.position;
 			Grid2 cell = frozen.m_position;
 
-			Run(1.5f);
+			GameHost.Wait(1.5f);
 			Assert.Equal(place, frozen.transform.position);
 			Assert.Equal(cell.y, frozen.m_position.y);
 
-			Run(1f);
+			GameHost.Wait(1f);
 			Assert.Equal(speed, slowed.m_speed);
 			Assert.False(frozen.m_is_immobilized);
-			Run(2f);
+			GameHost.Wait(2f);
 			Assert.True(frozen.m_position.y > cell.y);
 
 			// Frozen and hit: it shatters
@@ -393,7 +348,7 @@ namespace Romans.Tests
 			shatter.m_shatter_chance = 100f;
 			slowed.ApplyBuff(shatter);
 			slowed.TakeDamage(1f, DamageType.ARROW);
-			Run(0.2f);
+			GameHost.Wait(0.2f);
 			Assert.True(slowed.m_hitpoints <= 0f);
 			Assert.Contains(slowed, m_dead);
 		}
@@ -404,11 +359,12 @@ namespace Romans.Tests
 		public void TheSpawnerKeepsTheEnemyCaps()
 		{
 			// Difficulty 2: waves of 2 and 3 that skip when they do not fit
-			StartSpawning(2, 600f, 2, 3);
+			m_battle.SetState(BattleManager.BattleState.ACTIVE);
+			m_spawner.SetDifficulty(2, 600f, 2, 3, 1f);
 			int most = 0;
 			for (int i = 0; i < 300; i++)
 			{
-				Run(FRAME);
+				GameHost.Wait(FRAME);
 				most = Math.Max(most, m_spawner.m_enemies.Count);
 			}
 			Assert.Equal(3, most);
@@ -417,33 +373,29 @@ namespace Romans.Tests
 			KillAll();
 			m_spawner.SetDifficulty(2, 0.001f, 2, 3, 1f);
 			int started = m_wavesStarted.Count;
-			Run(3f);
+			GameHost.Wait(3f);
 			Assert.Equal(started + 1, m_wavesStarted.Count);
 
 			// Then fewer than the minimum on the way: the next comes at once, whatever the rate
 			KillAll();
-			Run(3f);
+			GameHost.Wait(3f);
 			Assert.Equal(started + 2, m_wavesStarted.Count);
 			Assert.True(m_spawner.m_enemies.Count >= 2);
 
-			// Before the final wave no more waves start; the final wave ignores the battle cap
-			m_spawner.DelayBeforeFinalWave();
+			// The battle waits for a clear field, then starts the final wave and no other; the final wave ignores the battle cap
+			m_battle.SetState(BattleManager.BattleState.WAITING_FINAL_WAVE);
 			started = m_wavesStarted.Count;
 			KillAll();
-			Run(3f);
-			Assert.Equal(started, m_wavesStarted.Count);
-			Assert.Empty(m_spawner.m_enemies);
-
-			m_spawner.SpawnFinalWave(m_battles[1].FinalWave);
-			Assert.True(RunUntil(delegate() { return m_spawner.m_enemies.Count == 6; }, 5f));
-			Assert.Equal("101", m_wavesStarted[m_wavesStarted.Count - 1]);
+			Assert.True(GameHost.RunUntil(delegate() { return m_spawner.m_enemies.Count == 6; }, 10f));
+			Assert.Equal(started + 1, m_wavesStarted.Count);
+			Assert.Equal("101", m_wavesStarted[started]);
 		}
 
 		[Fact]
 		public void AnEnemyWaitsBehindABlockedRowAndGoesThroughAGap()
 		{
 			EnemyEntity enemy = SpawnWave("1", 1)[0];
-			Run(0.1f);
+			GameHost.Wait(0.1f);
 			Grid2 one = new Grid2(1, 1);
 
 			// A row taken from side to side
@@ -452,19 +404,19 @@ namespace Romans.Tests
 			{
 				NavigationGrid.OccupyGrid(new Grid2(x, ROW), one);
 			}
-			Run(10f);
+			GameHost.Wait(10f);
 			Assert.Equal(ROW - 1, enemy.m_position.y);
 
 			// A gap at the edge: it goes round through it
 			NavigationGrid.FreeGrid(new Grid2(0, ROW), one);
-			Assert.True(RunUntil(delegate() { return enemy.m_position.y == NavigationGrid.m_grid_size.y - 1; }, 20f));
+			Assert.True(GameHost.RunUntil(delegate() { return enemy.m_position.y == NavigationGrid.m_grid_size.y - 1; }, 20f));
 		}
 
 		[Fact]
 		public void ABuffMetAgainStartsOverAndAnEmitterBuffsItsNeighbours()
 		{
 			List<EnemyEntity> enemies = SpawnWave("1", 2);
-			Run(0.1f);
+			GameHost.Wait(0.1f);
 			EnemyEntity first = enemies[0];
 			EnemyEntity second = enemies[1];
 			float hitpoints = first.m_hitpoints;
@@ -474,9 +426,9 @@ namespace Romans.Tests
 			fire.m_fireLinger = 1f;
 			fire.m_firePulse = 0.5f;
 			first.ApplyBuff(fire);
-			Run(0.8f);
+			GameHost.Wait(0.8f);
 			first.ApplyBuff(fire);		// refreshed: burns one more second from now
-			Run(1.5f);
+			GameHost.Wait(1.5f);
 			Assert.Equal(hitpoints - 3f, first.m_hitpoints);
 
 			// The first one chills the enemies around it, not itself
@@ -492,15 +444,15 @@ namespace Romans.Tests
 			first.m_buff_emitter = emitter;
 			float speed = second.m_speed;
 
-			Run(0.2f);
+			GameHost.Wait(0.2f);
 			Assert.Equal(speed * 0.5f, second.m_speed);
 			Assert.Equal(speed, first.m_speed);
 
 			// Re-emitted every quarter second: it stays chilled while the emitter lives
-			Run(1.5f);
+			GameHost.Wait(1.5f);
 			Assert.Equal(speed * 0.5f, second.m_speed);
 			first.TakeDamage(1000f, DamageType.SUPER);
-			Run(1.5f);
+			GameHost.Wait(1.5f);
 			Assert.Equal(speed, second.m_speed);
 		}
 	}
