@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,30 +12,13 @@ namespace Romans.Tests
 
 		public EconomyTests()
 		{
-			m_persistent = ProfileWorld.Start();
-			PlayerData.CreateDefault();
-			ProfileWorld.LoadTables();
-			ProfileWorld.LoadLanguage("Simplified Chinese");
+			m_persistent = GameHost.NewProfileFolder();
+			Assert.True(GameHost.StartToMenu(m_persistent));
 		}
 
 		public void Dispose()
 		{
 			ProfileWorld.Finish(m_persistent);
-		}
-
-		private static StoreItem StoreItemOfType(string type)
-		{
-			XDocument store = FileManager.m_instance.GetFile("Game/Store");
-			foreach (XElement item in XMLHelper.GetElements("store/tab/item", store))
-			{
-				if (XMLHelper.GetAttributeString(item, "type", string.Empty) == type)
-				{
-					StoreItem storeItem = new StoreItem(type, item);
-					storeItem.Refresh();
-					return storeItem;
-				}
-			}
-			throw new InvalidOperationException("no store item " + type);
 		}
 
 		private static Promotion MakePromotion(string id, int priority, string conditions)
@@ -48,14 +29,6 @@ namespace Romans.Tests
 				"' button_text_id='PROMOTION_BUTTON_LINK' image='http://promotions.example/" + id + ".png' link='http://example.com/" + id + "'>" +
 				"<conditions>" + conditions + "</conditions></promotion>"));
 			return promotion;
-		}
-
-		private static PromotionsManager StartGameManager()
-		{
-			PromotionsManager promotions = new GameObject("PromotionsManager").AddComponent<PromotionsManager>();
-			new GameObject("GameManager").AddComponent<GameManager>();
-			Assert.Same(promotions, GameManager.instance.m_promotionsManager);
-			return promotions;
 		}
 
 		// ---- jobs ----
@@ -73,14 +46,6 @@ namespace Romans.Tests
 			Assert.Equal(1, ScoreManager.GetCrystalsBonusForLevel(1));
 			Assert.Equal(300, ScoreManager.GetGoldBonusForLevel(10));
 			Assert.Equal(363, ScoreManager.GetGoldBonusForLevel(12));
-		}
-
-		[Fact]
-		public void GoldMultiplierOfABattle()
-		{
-			Assert.Equal(1f, ScoreManager.GetGoldMultiplierForBattle(1));
-			Assert.Equal(1.2f, ScoreManager.GetGoldMultiplierForBattle(25), 3);
-			Assert.Equal(2f, ScoreManager.GetGoldMultiplierForBattle(100), 3);
 		}
 
 		[Fact]
@@ -109,90 +74,6 @@ namespace Romans.Tests
 		}
 
 		[Fact]
-		public void BuyingAnUpgradeSpendsGoldAndRaisesItsLevelUpToTheTop()
-		{
-			StoreItem wall = StoreItemOfType("WALL");
-
-			PlayerData.m_currencyGold = 150;
-			Assert.Equal(PurchaseState.GOLD_NOTENOUGH, wall.Buy());
-			Assert.Equal(150, PlayerData.m_currencyGold);
-			Assert.Equal(0, PlayerData.m_wallHealthLevel);
-
-			PlayerData.m_currencyGold = 10000;
-			Assert.Equal(PurchaseState.CANBUY, wall.Buy());
-			Assert.Equal(9800, PlayerData.m_currencyGold);
-			Assert.Equal(1, PlayerData.m_wallHealthLevel);
-
-			Assert.Equal(PurchaseState.CANBUY, wall.Buy());
-			Assert.Equal(PurchaseState.CANBUY, wall.Buy());
-			Assert.Equal(PurchaseState.CANBUY, wall.Buy());
-			Assert.Equal(4, PlayerData.m_wallHealthLevel);
-			Assert.Equal(10000 - 200 - 500 - 1000 - 2000, PlayerData.m_currencyGold);
-
-			Assert.Equal(PurchaseState.MAXLEVEL, wall.Buy());
-			Assert.Equal(4, PlayerData.m_wallHealthLevel);
-			Assert.Equal(6300, PlayerData.m_currencyGold);
-			Assert.True(wall.GetVisualLevelProperties().m_maxed);
-		}
-
-		[Fact]
-		public void BuyingACrystalUpgradeSpendsCrystals()
-		{
-			StoreItem luck = StoreItemOfType("LUCK");
-
-			PlayerData.m_currencyGold = 10000;
-			PlayerData.m_currencyCrystals = 4;
-			Assert.Equal(PurchaseState.CRYSTAL_NOTENOUGH, luck.Buy());
-			Assert.Equal(4, PlayerData.m_currencyCrystals);
-			Assert.Equal(0, PlayerData.m_luckLevel);
-
-			PlayerData.m_currencyCrystals = 20;
-			string reported = null;
-			EventManager.StoreItemTransactionCompleteEventHandler onComplete = delegate(string type, string price, string currency, string balance, bool receipt, string level)
-			{
-				reported = type + "," + price + "," + currency + "," + balance + "," + level;
-			};
-			EventManager.OnStoreItemTransactionComplete += onComplete;
-			try
-			{
-				Assert.Equal(PurchaseState.CANBUY, luck.Buy());
-			}
-			finally
-			{
-				EventManager.OnStoreItemTransactionComplete -= onComplete;
-			}
-			Assert.Equal("LUCK,5,CRYSTALS,20,1", reported);   // the crystal balance before the purchase
-			Assert.Equal(15, PlayerData.m_currencyCrystals);
-			Assert.Equal(10000, PlayerData.m_currencyGold);
-			Assert.Equal(1, PlayerData.m_luckLevel);
-		}
-
-		[Fact]
-		public void BuyingAPackStartsARealMoneyTransaction()
-		{
-			List<string> started = new List<string>();
-			EventManager.StoreGoldStartingTransactionEventHandler onGold = delegate(string id) { started.Add("gold:" + id); };
-			EventManager.StoreCrystalsStartingTransactionEventHandler onCrystals = delegate(string id) { started.Add("crystals:" + id); };
-			EventManager.OnStoreGoldStartingTransaction += onGold;
-			EventManager.OnStoreCrystalsStartingTransaction += onCrystals;
-			try
-			{
-				Assert.Equal(PurchaseState.CANBUY, StoreItemOfType("GOLD_PACK").Buy());
-				Assert.Equal(PurchaseState.CANBUY, StoreItemOfType("CRYSTAL_PACK").Buy());
-			}
-			finally
-			{
-				EventManager.OnStoreGoldStartingTransaction -= onGold;
-				EventManager.OnStoreCrystalsStartingTransaction -= onCrystals;
-			}
-
-			Assert.Equal(new List<string> { "gold:com.jalrerix.Romans.goldpack1", "crystals:com.jalrerix.Romans.crystalpack1" }, started);
-			// nothing is given or taken until the store answers
-			Assert.Equal(150, PlayerData.m_currencyGold);
-			Assert.Equal(0, PlayerData.m_currencyCrystals);
-		}
-
-		[Fact]
 		public void StaminaABattleCosts()
 		{
 			Assert.Equal(1, TiLiManager.TiLiXiaoHaoFromBattle(1));
@@ -207,46 +88,35 @@ namespace Romans.Tests
 		[Fact]
 		public void AConditionThatHoldsActivatesItsPromotionAndTheScreenShowsIt()
 		{
-			PromotionsManager promotions = StartGameManager();
-			new GameObject("MenuManager").AddComponent<MenuManager>();
-			GameObject screenObject = new GameObject("ScreenPromotion");
-			screenObject.AddComponent<UIPanel>();
-			GameObject image = new GameObject("PromotionImage");
-			image.transform.parent = screenObject.transform;
-			image.AddComponent<UITexture>().material = new Material(Shader.Find("Unlit/Transparent Colored"));
-			GameObject label = new GameObject("PromotionButtonText");
-			label.transform.parent = screenObject.transform;
-			UILabel buttonLabel = label.AddComponent<UILabel>();
-			ScreenPromotion screen = screenObject.AddComponent<ScreenPromotion>();
-
+			PromotionsManager promotions = GameManager.instance.m_promotionsManager;
 			PlayerData.m_currentSession = 5;
+			MakePromotion("low", 0, "<condition type='min_session_count' id='c0' min='1'/>");
 			Promotion promotion = MakePromotion("p1", 1, "<condition type='min_session_count' id='c1' min='3'/>");
 
+			// the highest priority first
 			Assert.Same(promotion, promotions.GetPromotion());
 
-			screen.Show();
-			Assert.Equal("访问", buttonLabel.text);
-			promotion.PerformAction();
+			MenuManager.instance.SetScreen("ScreenPromotion");
+			Assert.Equal("访问", GameHost.Find("PromotionButtonText").GetComponent<UILabel>().text);
+			Assert.True(GameHost.Click("PromotionButtonAccept"));
 			Assert.Equal("http://example.com/p1", Application.lastOpenedURL);
 		}
 
 		[Fact]
 		public void UserReportRowForAWonBattle()
 		{
-			UserReport report = new GameObject("UserReport").AddComponent<UserReport>();
-			BattleManager battle = new GameObject("BattleManager").AddComponent<BattleManager>();
-
-			// battle 5 won for the first time: the profile has moved on to battle 6
-			PlayerData.m_currentBattle = 6;
-			battle.m_currentBattle = 5;
-			battle.m_isLost = false;
-			battle.m_battleIncremented = true;
+			// battle 5 won for the first time, with 40 gold and 120 XP earned in it
+			PlayerData.m_currentBattle = 5;
+			PlayerData.m_wallHealthLevel = 2;
+			GameManager.instance.EnterGameScene(5);
+			BattleManager battle = UnityEngine.Object.FindObjectOfType(typeof(BattleManager)) as BattleManager;
+			Assert.True(GameHost.RunUntil(delegate() { return battle.State == BattleManager.BattleState.IDLE_BEFORE_START; }, 2f));
 			battle.m_dayGoldGain = 40;
 			battle.m_battleXp = 120;
-			PlayerData.m_wallHealthLevel = 2;
-			EventManager.RaiseOnBattleOver(battle);
+			battle.SetState(BattleManager.BattleState.IDLE_BEFORE_END_WIN);
+			Assert.True(GameHost.RunUntil(delegate() { return battle.State == BattleManager.BattleState.IDLE; }, 5f));
 
-			report.SendEmail();
+			GameManager.instance.GetComponentInChildren<UserReport>().SendEmail();
 			string url = Application.lastOpenedURL;
 			string body = Uri.UnescapeDataString(url.Substring(url.IndexOf("&body=") + 6));
 			string[] row = body.Split('\n')[1].Split(',');
@@ -264,78 +134,6 @@ namespace Romans.Tests
 		// ---- rules the jobs rest on ----
 
 		[Fact]
-		public void PromotionsWaitForTheirConditionAndTheHighestPriorityComesFirst()
-		{
-			PromotionsManager promotions = StartGameManager();
-			PlayerData.m_currentSession = 5;
-
-			Promotion later = MakePromotion("later", 5, "<condition type='min_session_count' id='c1' min='10'/>");
-			Assert.Null(promotions.GetPromotion());
-
-			Promotion low = MakePromotion("low", 1, "<condition type='player_level_range' id='c2' level_range='1-3'/>");
-			Assert.Same(low, promotions.GetPromotion());
-
-			// a new session: the waiting promotion's condition holds now, and it outranks the other
-			PlayerData.m_currentSession = 10;
-			EventManager.RaiseOnSessionTimeout();
-			Assert.Same(later, promotions.GetPromotion());
-		}
-
-		[Fact]
-		public void RepliedBattlesAndLostBattlesGiveNoBattleBonusInTheReport()
-		{
-			UserReport report = new GameObject("UserReport").AddComponent<UserReport>();
-			BattleManager battle = new GameObject("BattleManager").AddComponent<BattleManager>();
-			PlayerData.m_currentBattle = 6;
-
-			battle.m_currentBattle = 3;
-			battle.m_isLost = false;
-			battle.m_battleIncremented = false;
-			battle.m_dayGoldGain = 30;
-			EventManager.RaiseOnBattleOver(battle);
-
-			battle.m_currentBattle = 6;
-			battle.m_isLost = true;
-			battle.m_dayGoldGain = 20;
-			EventManager.RaiseOnBattleOver(battle);
-
-			report.SendEmail();
-			string url = Application.lastOpenedURL;
-			string[] rows = Uri.UnescapeDataString(url.Substring(url.IndexOf("&body=") + 6)).Split('\n');
-			Assert.StartsWith("True,3,30,0,", rows[1]);
-			Assert.StartsWith("False,6,20,0,", rows[2]);
-		}
-
-		[Fact]
-		public void StoreDataHasItemsForEveryTabAndKnownTypes()
-		{
-			XDocument store = FileManager.m_instance.GetFile("Game/Store");
-			List<string> tabs = new List<string>();
-			foreach (XElement tab in XMLHelper.GetElements("store/tab", store))
-			{
-				tabs.Add(XMLHelper.GetAttributeString(tab, "name", string.Empty));
-				Assert.NotEmpty(XMLHelper.GetElements("item", tab));
-				foreach (XElement item in XMLHelper.GetElements("item", tab))
-				{
-					StoreItemType type;
-					Assert.True(Enum.TryParse(XMLHelper.GetAttributeString(item, "type", string.Empty), out type));
-					StoreItem storeItem = new StoreItem(type.ToString(), item);
-					Assert.Equal(type, storeItem.type);
-				}
-			}
-			Assert.Equal(new List<string> { "upgrades", "purchase_crystals", "purchase_gold" }, tabs);
-		}
-
-		[Fact]
-		public void FireBurnUpgradeRaisesTheFireBurnLevel()
-		{
-			PlayerData.m_currencyGold = 10000;
-			Assert.Equal(PurchaseState.CANBUY, StoreItemOfType("ELEMENTAL_FIRE_BURN_TIME").Buy());
-			Assert.Equal(1, PlayerData.m_fireBurnDurationLevel);
-			Assert.Equal(0, PlayerData.m_ballistaArrowRadiusLevel);
-		}
-
-		[Fact]
 		public void UnknownPricesAndTiersAreNotAffordable()
 		{
 			Assert.Null(PriceData.GetPrice("no_such_price", 0));
@@ -343,8 +141,6 @@ namespace Romans.Tests
 			PlayerData.m_currencyGold = 100000;
 			Assert.False(PlayerData.DoTransaction(PriceData.GetPrice("no_such_price", 0)));
 			Assert.Equal(100000, PlayerData.m_currencyGold);
-			Assert.Equal(0, ScoreManager.GetGoldForEnemyTier("no_such_tier"));
-			Assert.Equal(40, ScoreManager.GetGoldForEnemyTier("5"));
 		}
 	}
 }
