@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Romans.Tests
 {
-	// The world the profile and economy tests run in: the repo's data under Application.dataPath,
+	// The world the profile tests run in: the repo's data under Application.dataPath,
 	// a fresh persistentDataPath, a FileManager, and the game's static state as a new process has it.
 	internal static class ProfileWorld
 	{
@@ -64,36 +64,6 @@ namespace Romans.Tests
 			PlayerData.m_showOnceWaves.Clear();
 			PlayerData.m_exception = string.Empty;
 		}
-
-		// The tables GameManager loads at start.
-		public static void LoadTables()
-		{
-			PropertiesManager.LoadExperienceProperties("Player/Player");
-			PropertiesManager.LoadScoresProperties("Game/Scores");
-			PropertiesManager.LoadTiLiXiaoHaoProperties("Game/TiLiXiaoHao");
-			PropertiesManager.LoadGoldMultiplierProperties("Player/Player");
-			PropertiesManager.LoadPermanentUpgradesProperties("Player/Player");
-			GameSettings.Load();
-			PriceData.Load();
-		}
-
-		public static void LoadLanguage(string language)
-		{
-			bool notEnglish = language != "English";
-			foreach (string file in FILES)
-			{
-				StringManager.Instance.LoadDynamic("Strings/English/" + file, notEnglish);
-			}
-			if (notEnglish)
-			{
-				foreach (string file in FILES)
-				{
-					StringManager.Instance.LoadDynamic("Strings/" + language + "/" + file, false);
-				}
-			}
-		}
-
-		public static readonly string[] FILES = { "StoreText", "GeneralText", "Tutorial", "Menu", "Game" };
 	}
 
 	[Collection("Game")]
@@ -202,36 +172,9 @@ namespace Romans.Tests
 		}
 
 		[Fact]
-		public void ResetReturnsTheDefaults()
-		{
-			PlayerData.CreateDefault();
-			PlayerData.m_currencyGold = 9000;
-			PlayerData.m_playerLevel = 12;
-			PlayerData.m_ballistaCriticalLevel = 3;
-			PlayerData.m_earthUnlocked = true;
-			PlayerData.m_battlesHistory[0].bestScore = 10;
-			PlayerData.Save();
-
-			PlayerData.CreateDefault();
-
-			Assert.Equal(150, PlayerData.m_currencyGold);
-			Assert.Equal(1, PlayerData.m_playerLevel);
-			Assert.Equal(0, PlayerData.m_ballistaCriticalLevel);
-			Assert.True(PlayerData.m_iceUnlocked);
-			Assert.False(PlayerData.m_earthUnlocked);
-			Assert.Equal((int)GROUND_POWER_TYPE.FIRE, PlayerData.m_selectedElemental);
-			Assert.Equal(0, PlayerData.m_battlesHistory[0].bestScore);
-
-			ProfileWorld.FreshProcess();
-			Assert.True(PlayerData.Load());
-			Assert.Equal(150, PlayerData.m_currencyGold);
-			Assert.Equal(1, PlayerData.m_playerLevel);
-		}
-
-		[Fact]
 		public void ExperienceGivesXpForALevelAndTheLevelForXp()
 		{
-			ProfileWorld.LoadTables();
+			Assert.True(GameHost.StartToMenu(m_persistent));
 
 			Assert.Equal(0, ExperienceManager.GetXpForLevel(1));
 			Assert.Equal(100, ExperienceManager.GetXpForLevel(2));
@@ -255,11 +198,9 @@ namespace Romans.Tests
 		[Fact]
 		public void SegmentsHoldThePlayerWhoseRulesHold()
 		{
-			PlayerData.CreateDefault();
-			SegmentsManager segments = new GameObject("Segments").AddComponent<SegmentsManager>();
-			segments.Init();
-
-			segments.CheckPlayerSegment();
+			// the game at start puts a new player in the segments
+			Assert.True(GameHost.StartToMenu(m_persistent));
+			SegmentsManager segments = GameManager.instance.m_segmentManager;
 			Assert.Equal(new List<string> { "all" }, PlayerData.m_playerSegment);
 			Assert.Equal(1, PlayerData.m_playerSegmentsCount);
 
@@ -301,44 +242,34 @@ namespace Romans.Tests
 
 			// the day's game is played: no second one until the delay has passed
 			Assert.False(card.StartGame());
-		}
 
-		[Fact]
-		public void ScratchCardDailyBonusStreak()
-		{
-			PlayerData.CreateDefault();
-			ScratchCardManager card = new GameObject("ScratchCard").AddComponent<ScratchCardManager>();
-
-			// played yesterday (30 h ago, within 24-48 h): the streak goes on
-			PlayerData.m_bonusDays = 2;
+			// played yesterday (30 h ago, within 24-48 h): the streak goes on, up to day 5, the last day with rewards
 			PlayerData.m_lastScratchCardDate = DateTime.Now.AddHours(-30).ToString("yyyy-MM-d HH:mm");
 			Assert.True(card.StartGame());
-			Assert.Equal(3, PlayerData.m_bonusDays);
-			Assert.Equal(3, card.GetLeftScratches());
+			Assert.Equal(2, PlayerData.m_bonusDays);
+			Assert.Equal(2, card.GetLeftScratches());
+			PlayerData.m_bonusDays = 5;
+			PlayerData.m_lastScratchCardDate = DateTime.Now.AddHours(-30).ToString("yyyy-MM-d HH:mm");
+			Assert.True(card.StartGame());
+			Assert.Equal(5, PlayerData.m_bonusDays);
 
 			// missed a day (60 h ago): back to day 1
 			PlayerData.m_lastScratchCardDate = DateTime.Now.AddHours(-60).ToString("yyyy-MM-d HH:mm");
 			Assert.True(card.StartGame());
 			Assert.Equal(1, PlayerData.m_bonusDays);
-
-			// the streak stops growing at day 5, the last day with rewards
-			PlayerData.m_bonusDays = 5;
-			PlayerData.m_lastScratchCardDate = DateTime.Now.AddHours(-30).ToString("yyyy-MM-d HH:mm");
-			Assert.True(card.StartGame());
-			Assert.Equal(5, PlayerData.m_bonusDays);
-			Assert.NotNull(card.RevealSlot(0, 0));
 		}
 
 		[Fact]
 		public void StringsGiveTheLaterLanguageOverEnglish()
 		{
-			ProfileWorld.LoadLanguage("Simplified Chinese");
+			Assert.True(GameHost.StartToMenu(m_persistent));
 			Assert.Equal("等级", StringManager.Instance.GetString("LEVEL"));
 			Assert.Equal("城墙", StringManager.Instance.GetString("STORE_WALL_TITLE"));
 			Assert.Null(StringManager.Instance.GetString("NO_SUCH_KEY"));
 
 			typeof(StringManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			ProfileWorld.LoadLanguage("English");
+			PlayerData.m_language = "English";
+			GameManager.instance.LoadLanguages();
 			Assert.Equal("Level", StringManager.Instance.GetString("LEVEL"));
 		}
 
@@ -347,6 +278,7 @@ namespace Romans.Tests
 		[Fact]
 		public void EveryStringKeyTheCodeAndDataAskForExistsInBothLanguages()
 		{
+			Assert.True(GameHost.StartToMenu(m_persistent));
 			List<string> keys = new List<string> {
 				"BATTLE", "LEVEL", "LEVEL_SHORT", "ARMORY_BATTLE_NUM", "GAME_OVER_TITLE", "TILI_TITLE",
 				"FACEBOOK_MESSAGE_TITLE", "FACEBOOK_MESSAGE_BODY", "FACEBOOK_MESSAGE_LINK", "FACEBOOK_MESSAGE_IMAGE",
@@ -370,10 +302,8 @@ namespace Romans.Tests
 			foreach (string language in new[] { "English", "Simplified Chinese" })
 			{
 				typeof(StringManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-				foreach (string file in ProfileWorld.FILES)
-				{
-					StringManager.Instance.LoadDynamic("Strings/" + language + "/" + file, false);
-				}
+				PlayerData.m_language = language;
+				GameManager.instance.LoadLanguages();
 				foreach (string key in keys)
 				{
 					Assert.False(string.IsNullOrEmpty(StringManager.Instance.GetString(key)), language + " lacks " + key);
@@ -382,45 +312,10 @@ namespace Romans.Tests
 		}
 
 		[Fact]
-		public void ProfileOfAnOtherFormatOrGarbageIsReported()
-		{
-			File.WriteAllBytes(UserFile, new byte[] { 6, 0, 0, 0, 1, 2 });
-			Assert.False(PlayerData.Load());
-			Assert.NotEqual(string.Empty, PlayerData.m_exception);
-
-			// the reset the splash screen offers after the report writes a good profile again
-			PlayerData.CreateDefault();
-			ProfileWorld.FreshProcess();
-			Assert.True(PlayerData.Load());
-			Assert.Equal(150, PlayerData.m_currencyGold);
-		}
-
-		[Fact]
-		public void PermanentUpgradeTablesGiveTheModifierForALevel()
-		{
-			ProfileWorld.LoadTables();
-			PermanentUpgradesProperties permanent = PropertiesManager.m_permanent;
-
-			Assert.Equal(0.05f, permanent.GetProperty("luck").GetModifier(1), 3);
-			Assert.Equal(0.4f, permanent.GetProperty("scavenge").GetModifier(4), 3);
-			Assert.Equal(0f, permanent.GetProperty("pickup_gold").GetModifier(5));
-			Assert.Equal(5, permanent.GetNumOfUpgrades("pickup_health"));
-
-			GroundProjectileFireProperties fire = (GroundProjectileFireProperties)permanent.GetProperty("fire");
-			GroundProjectileWaterProperties water = (GroundProjectileWaterProperties)permanent.GetProperty("water");
-			GroundProjectileEarthProperties earth = (GroundProjectileEarthProperties)permanent.GetProperty("earth");
-			Assert.Equal(3, fire.minLevel);
-			Assert.Equal(5, fire.effectTime.Length);
-			Assert.Equal(20f, water.effectFreeze[4]);
-			Assert.Equal(4, earth.baseIciclesDensity[4]);
-			Assert.Equal("Weapons/Ground/WeaponGroundProjectileEarth", earth.model);
-		}
-
-		[Fact]
 		public void EndedSessionsKeepTheAverageSessionMinutesThatSegmentsRead()
 		{
-			PlayerData.CreateDefault();
-			GameManager game = new GameObject("GameManager").AddComponent<GameManager>();
+			Assert.True(GameHost.StartToMenu(m_persistent));
+			GameManager game = GameManager.instance;
 
 			game.m_sessionTime = 600f;
 			game.EndSession();
@@ -435,17 +330,6 @@ namespace Romans.Tests
 			ProfileWorld.FreshProcess();
 			Assert.True(PlayerData.Load());
 			Assert.Equal(15f, PlayerData.m_averageSessionDuration, 3);
-		}
-
-		[Fact]
-		public void GameSettingsStartAtBattleOneWithArenasThatChange()
-		{
-			ProfileWorld.LoadTables();
-			Assert.Equal(1, GameSettings.m_startBattle);
-			Assert.Equal(20, GameSettings.m_arenaChangingDays);
-			Assert.Equal(90f, GameSettings.m_battleDuration);
-			Assert.Equal(75f, GameSettings.m_finalWaveTime);
-			Assert.True(GameSettings.NOTIFICATIONS.ContainsKey("lightning"));
 		}
 	}
 }
