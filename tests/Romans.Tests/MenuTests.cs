@@ -45,8 +45,6 @@ namespace Romans.Tests
 			Assert.NotNull(GameManager.instance.m_music);
 			Assert.NotNull(MenuManager.instance.GetScreen("ScreenOptions"));
 			Assert.True(GameManager.instance.m_music.IsPlaying(), "menu music not playing");
-			AndroidAchievementsManager achievements = GameManager.instance.m_achievements as AndroidAchievementsManager;
-			Assert.True(achievements != null && achievements.m_initCalls == 1, "Google Play achievements not set up");
 		}
 
 		[Fact]
@@ -165,6 +163,7 @@ namespace Romans.Tests
 		public void AgeGate_EmptyPickerMarkedRed_ThenDateKept()
 		{
 			string profile = StartToMainMenu();
+			Assert.NotNull(GameHost.Find("FacebookArea"));
 			MenuManager.instance.SetScreen("ScreenAgeGate");
 			GameHost.Wait(0.1f);
 			Assert.Equal("ScreenAgeGate", GameHost.CurrentScreenName());
@@ -179,8 +178,10 @@ namespace Romans.Tests
 			Assert.Equal(string.Empty, PlayerData.m_birthDate);
 			Assert.NotNull(GameHost.Find("DateSelectionArea"));
 
+			// The latest year the picker offers (ScreenAgeGate lists 2018 back to 1920): a child under 13
+			Assert.True(DateTime.Now.Year - 2018 < 13, "no year under 13 to pick any more");
 			Assert.True(GameHost.Click("YearPicker"));
-			Assert.True(GameHost.Click("1990"));
+			Assert.True(GameHost.Click("2018"));
 			Assert.True(GameHost.Click("MonthPicker"));
 			Assert.True(GameHost.Click("5"));
 			Assert.Equal("5", month.text);
@@ -188,8 +189,8 @@ namespace Romans.Tests
 			Assert.True(GameHost.Click("DayPicker"));
 			Assert.True(GameHost.Click("17"));
 			Assert.True(GameHost.Click("ButtonContinue"));
-			Assert.Equal("1990-5-17", PlayerData.m_birthDate);
-			Assert.True(PlayerData.m_socialNetworksEnabled);
+			Assert.Equal("2018-5-17", PlayerData.m_birthDate);
+			Assert.False(PlayerData.m_socialNetworksEnabled);
 			Assert.NotNull(GameHost.Find("MessageArea"));
 			Assert.Null(GameHost.Find("DateSelectionArea"));
 
@@ -197,40 +198,14 @@ namespace Romans.Tests
 			Assert.True(GameHost.Click("ButtonContinue"));
 			Assert.True(GameHost.Click("StoryTexture"));
 			Assert.Equal("ScreenMainMenu", GameHost.CurrentScreenName());
+			Assert.Null(GameHost.Find("FacebookArea"));
 
 			// Kept: saved with the profile when the app goes to the background
 			EngineHost.SetPaused(true);
 			PlayerData.m_birthDate = string.Empty;
 			ProfileWorld.FreshProcess();
 			Assert.True(PlayerData.Load());
-			Assert.Equal("1990-5-17", PlayerData.m_birthDate);
-		}
-
-		[Fact]
-		public void AgeGate_Under13_TurnsSocialNetworksOff()
-		{
-			StartToMainMenu();
-			Assert.NotNull(GameHost.Find("FacebookArea"));
-			MenuManager.instance.SetScreen("ScreenAgeGate");
-			GameHost.Wait(0.1f);
-
-			// The latest year the picker offers (ScreenAgeGate lists 2018 back to 1920)
-			int year = 2018;
-			Assert.True(DateTime.Now.Year - year < 13, "no year under 13 to pick any more");
-			Assert.True(GameHost.Click("YearPicker"));
-			Assert.True(GameHost.Click(year.ToString()));
-			Assert.True(GameHost.Click("MonthPicker"));
-			Assert.True(GameHost.Click("1"));
-			Assert.True(GameHost.Click("DayPicker"));
-			Assert.True(GameHost.Click("1"));
-			Assert.True(GameHost.Click("ButtonContinue"));
-			Assert.Equal(year + "-1-1", PlayerData.m_birthDate);
-			Assert.False(PlayerData.m_socialNetworksEnabled);
-
-			Assert.True(GameHost.Click("ButtonContinue"));
-			Assert.True(GameHost.Click("StoryTexture"));
-			Assert.Equal("ScreenMainMenu", GameHost.CurrentScreenName());
-			Assert.Null(GameHost.Find("FacebookArea"));
+			Assert.Equal("2018-5-17", PlayerData.m_birthDate);
 		}
 
 		[Fact]

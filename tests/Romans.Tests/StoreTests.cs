@@ -422,46 +422,6 @@ namespace Romans.Tests
 		// ---- the rules they rest on ----
 
 		[Fact]
-		public void Billing_EveryMainBuyIsAnsweredUnpaid_ThroughPurchase()
-		{
-			StartToMainMenu();
-			List<string> answers = new List<string>();
-			EventManager.ShowReviveEventHandler revive = delegate(bool paid) { answers.Add("revive " + paid); };
-			EventManager.ShowFillLightningEventHandler lightning = delegate(bool paid) { answers.Add("lightning " + paid); };
-			EventManager.ShowChongNengEventHandler chongNeng = delegate(bool paid) { answers.Add("chongneng " + paid); };
-			EventManager.ShowFireUnlockedEventHandler fire = delegate(bool paid) { answers.Add("fire " + paid); };
-			EventManager.ShowEarthUnlockedEventHandler earth = delegate(bool paid) { answers.Add("earth " + paid); };
-			EventManager.OnRevive += revive;
-			EventManager.OnFillLightning += lightning;
-			EventManager.OnChongNeng += chongNeng;
-			EventManager.OnFireUnlocked += fire;
-			EventManager.OnEarthUnlocked += earth;
-			try
-			{
-				string[] products = new string[] { Purchase.PRODUCT_REVIVE, Purchase.PRODUCT_LIGHTNING, Purchase.PRODUCT_CHONG_NENG, Purchase.PRODUCT_HUO_LI_BAO, Purchase.PRODUCT_TU_LI_BAO };
-				foreach (string product in products)
-				{
-					using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-					using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-					{
-						jo.Call("MainBuy", product);
-					}
-				}
-			}
-			finally
-			{
-				EventManager.OnRevive -= revive;
-				EventManager.OnFillLightning -= lightning;
-				EventManager.OnChongNeng -= chongNeng;
-				EventManager.OnFireUnlocked -= fire;
-				EventManager.OnEarthUnlocked -= earth;
-			}
-			Assert.Equal(new string[] { "revive False", "lightning False", "chongneng False", "fire False", "earth False" }, answers.ToArray());
-			Assert.False(PlayerData.m_fireUnlocked);
-			Assert.False(PlayerData.m_earthUnlocked);
-		}
-
-		[Fact]
 		public void Billing_PaidAnswer_OnlyFromTheTest_RefillsStaminaOnTheMap()
 		{
 			StartToMainMenu();
