@@ -256,6 +256,9 @@ public static class NavigationGrid
 		if (IsGridEmpty (pos, size))
 			return true;
 
+		if (size.x <= 1 && size.y <= 1)
+			ClearBFSMap();
+
 		m_bfs_nodes = new Queue<Grid2> ();
 		m_bfs_nodes.Enqueue (pos);
 		
@@ -295,6 +298,9 @@ public static class NavigationGrid
 	{
 		if (IsGridEmpty(pos, size))
 			return true;
+
+		if (size.x <= 1 && size.y <= 1)
+			ClearBFSMap();
 
 		m_bfs_nodes = new Queue<Grid2> ();
 		m_bfs_nodes.Enqueue (pos);
@@ -421,7 +427,8 @@ public static class NavigationGrid
 			path.Enqueue(now);
 		}
 		
-		path.Enqueue(end);
+		if (path.Count == 0)
+			path.Enqueue(end);
 		
 		return true;
 	}
@@ -662,16 +669,18 @@ public static class NavigationGrid
 	
 	private static void DiluteBFSMap(Grid2 kernel)
 	{
-		for (int i = 0; i < m_grid_size.x - kernel.x + 1; i ++)
+		for (int i = 0; i < m_grid_size.x; i ++)
 		{
-			for (int j = 0; j < m_grid_size.y - kernel.y + 1; j ++)
+			for (int j = 0; j < m_grid_size.y; j ++)
 			{
 				if (m_grid[i, j] == true)
 				{
 					for (int k = 0; k < kernel.x && i - k >= 0; k ++)
 						for (int l = 0; l < kernel.y && j - l >= 0; l ++)
 							m_bfs_map[i - k, j - l] = -1;
-				} else
+				} else if (i > m_grid_size.x - kernel.x || j > m_grid_size.y - kernel.y)
+					m_bfs_map[i, j] = -1;	//unit would stand out of the grid
+				else
 					m_bfs_map[i, j] = 0;
 			}
 		}

@@ -66,6 +66,49 @@ public class CoreTests
 		Assert.False(NavigationGrid.GetPath(new Grid2(3, 0), new Grid2(3, 9), out path, one));
 	}
 
+	[Fact]
+	public void NearestFreeCellIsFoundOnEverySearch()
+	{
+		MakeArena();
+		Grid2 one = new Grid2(1, 1);
+		NavigationGrid.OccupyGrid(new Grid2(3, 3), one);
+		Grid2 pos = new Grid2(3, 3);
+		Assert.True(NavigationGrid.GetNearestFree(ref pos, one));
+		Assert.Equal(2, pos.x);
+
+		// the cell searched from before is free again and next to the new start
+		NavigationGrid.FreeGrid(new Grid2(3, 3), one);
+		NavigationGrid.OccupyGrid(new Grid2(4, 3), one);
+		pos = new Grid2(4, 3);
+		Assert.True(NavigationGrid.GetNearestFree(ref pos, one));
+		Assert.Equal(3, pos.x);
+
+		NavigationGrid.FreeGrid(new Grid2(4, 3), one);
+		NavigationGrid.OccupyGrid(new Grid2(5, 3), one);
+		pos = new Grid2(5, 3);
+		Assert.True(NavigationGrid.GetNearestFreeDirection(RelativeDirection.FORWARD, ref pos, one));
+		Assert.Equal(4, pos.x);
+		NavigationGrid.FreeGrid(new Grid2(5, 3), one);
+		NavigationGrid.OccupyGrid(new Grid2(6, 3), one);
+		pos = new Grid2(6, 3);
+		Assert.True(NavigationGrid.GetNearestFreeDirection(RelativeDirection.FORWARD, ref pos, one));
+		Assert.Equal(5, pos.x);
+	}
+
+	[Fact]
+	public void AWideUnitFitsOnlyWhereAllItsCellsAreFree()
+	{
+		MakeArena();
+		Grid2 two = new Grid2(2, 2);
+		int last = NavigationGrid.m_grid_size.x - 1;
+		Assert.True(NavigationGrid.IsGridEmpty(new Grid2(last - 1, 4), two));
+		// a unit in the last column takes the place beside it; past the last column there is no room
+		NavigationGrid.OccupyGrid(new Grid2(last, 5), new Grid2(1, 1));
+		Assert.False(NavigationGrid.IsGridEmpty(new Grid2(last - 1, 4), two));
+		Assert.False(NavigationGrid.IsGridEmpty(new Grid2(last, 2), two));
+		Assert.True(NavigationGrid.IsGridEmpty(new Grid2(last - 2, 4), two));
+	}
+
 	private static MenuScreen AddScreen(string name)
 	{
 		GameObject go = new GameObject(name);
