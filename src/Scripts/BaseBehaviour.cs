@@ -28,6 +28,7 @@ public class BaseBehaviour {
 	public BaseBehaviour() {
 		m_repeat_count = 0;
 		m_repeat_count_iterator = 0;
+		m_vfx = new Dictionary<string, List<GameEntity>>();
 		m_vfxNames = new List<string>();
 	}
 

@@ -89,7 +89,6 @@ public class BehaviourAttack : BaseBehaviour {
 	}
 
 	public override void OnStateExit () {
-		base.OnStateExit ();
 		DeactivateEffects(EFFECT_ATTACK_NAME);
 		DeactivateEffects(EFFECT_SIGNAL_NAME);
 
@@ -97,6 +96,7 @@ public class BehaviourAttack : BaseBehaviour {
 			m_projectile.transform.parent = null;
 			m_projectile.SetInactive();
 		}
+		base.OnStateExit ();
 	}
 
 	private void HookProjectile () {

@@ -205,10 +205,15 @@ namespace Romans.Tests
 		public void ArchersStopInRangeAndShootTheWall()
 		{
 			int health = m_player.m_player_wall.m_currentHealth;
+			// Their first attack repeats (repeat="11" in the data): each shot flies
+			BaseBehaviour attack = PropertiesManager.GetEnemyProperties("Archer").m_behaviour[0];
+			attack.m_repeat_count = 10;
 			List<EnemyEntity> archers = SpawnWave("8", 4);
+			attack.m_repeat_count = 0;
 			int range = NavigationGrid.m_grid_size.y - 5;
 
 			Assert.True(GameHost.RunUntil(delegate() { return m_wallHits >= 4; }, 40f), "the archers' arrows did not hit the wall");
+			Assert.True(GameHost.RunUntil(delegate() { return m_wallHits >= 12; }, 10f), "a repeated attack did not shoot");
 
 			foreach (EnemyEntity enemy in archers)
 			{
