@@ -140,7 +140,7 @@ public class WeaponBallista : GameEntity
 		if (m_queuedMarkers.Count > 0)
 		{
 			m_currentTarget = m_queuedMarkers[0].transform.position;
-			if (MathEx.CalculateRotationToHit(m_locatorArrow.position, m_currentTarget, m_arrowSpeedBase[PlayerData.m_ballistaArrowSpeedLevel], false, out m_rotateTarget) == false)
+			if (MathEx.CalculateRotationToHit(m_locatorArrow.position, m_currentTarget, m_arrow.m_flight_speed, false, out m_rotateTarget) == false)
 			{
 				if (GameManager.DEBUG_ENABLED == true)
 					EventManager.RaiseOnDebugLog("Insufficient velocity to hit target");
@@ -277,7 +277,7 @@ public class WeaponBallista : GameEntity
 		bool isCritical = false;
 
 		// roll for critical hit
-		if (Random.Range(0, 100) <= m_criticalChance[PlayerData.m_ballistaCriticalLevel] && m_criticalAllowed == true)
+		if (Random.Range(0, 100) < m_criticalChance[PlayerData.m_ballistaCriticalLevel] && m_criticalAllowed == true)
 		{
 			isCritical = true;
 		}

@@ -78,7 +78,7 @@ public class WeaponGround : GameEntity
 					break;
             }
 
-			if (projectile.ReleaseProjectile(start, end) == true)
+			if (projectile != null && projectile.ReleaseProjectile(start, end) == true)
 			{
 				ChangeAmmoAmount(-m_cost);
 				return true;
