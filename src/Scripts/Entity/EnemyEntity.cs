@@ -453,6 +453,7 @@ public class EnemyEntity : GameEntity
         {
             buff.OnStateExit();
         }
+        m_active_buffs.Clear();
     }
 
     // Eventhandler

@@ -70,7 +70,7 @@ public class PickupShield : BasePickup
     {
         if (xml != null)
         {
-            m_blinkTime = System.Convert.ToInt32(xml.Value);
+            m_blinkTime = System.Convert.ToSingle(xml.Value);
             return true;
         }
 

@@ -68,7 +68,8 @@ public static class PropertiesManager
                     int playerLuck = PlayerData.m_luckLevel;
 
                     currentWaveLuck -= m_permanent.GetProperty("luck").GetModifier(playerLuck-1);
-                    wave.Value.m_probability = m_permanent.GetProperty("luck").GetModifier(PlayerData.m_luckLevel);
+                    wave.Value.m_probability = currentWaveLuck + m_permanent.GetProperty("luck").GetModifier(PlayerData.m_luckLevel);
+                    break;
                 }
 
             }
