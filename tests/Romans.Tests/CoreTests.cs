@@ -85,6 +85,7 @@ public class CoreTests
 		menu.SetScreen("First");
 		menu.SetScreen("Second");
 		Assert.Same(second, menu.GetCurrentScreen());
+		Assert.Equal("First", menu.GetPreviousScreenName());
 		Assert.False(first.gameObject.activeSelf);
 		Assert.True(second.gameObject.activeSelf);
 
@@ -92,6 +93,11 @@ public class CoreTests
 		Assert.Same(first, menu.GetCurrentScreen());
 		Assert.True(first.gameObject.activeSelf);
 		Assert.False(second.gameObject.activeSelf);
+
+		// back with the history reset keeps the screen it goes back to
+		menu.SetScreen("Second");
+		menu.Back(null, true);
+		Assert.Same(first, menu.GetCurrentScreen());
 
 		// an unknown screen changes nothing, and the last screen is not popped
 		menu.SetScreen("Nowhere");

@@ -130,9 +130,11 @@ public class MenuManager : MonoBehaviour
 			m_menuScreens[m_navigationStack.Peek()].Show(param);
 		}
 
-		if (resetNavigation)
+		if (resetNavigation && m_navigationStack.Count > 0)
 		{
+			string currentScreen = m_navigationStack.Peek();
 			m_navigationStack.Clear();
+			m_navigationStack.Push(currentScreen);
 		}
 	}
 
@@ -141,9 +143,9 @@ public class MenuManager : MonoBehaviour
 		if (m_navigationStack.Count > 0)
 		{
 			string[] screensNames = m_navigationStack.ToArray();
-			if(screensNames.Length - 2 > 0)
+			if(screensNames.Length > 1)
 			{
-				return screensNames[screensNames.Length - 2];
+				return screensNames[1];
 			}
 			return null;
 		}
