@@ -366,14 +366,14 @@ public class StoreItemVisual : MonoBehaviour
 		if( !productInfo.productIdentifier.ToLower().Contains("gold") )
 		{
 			m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price.ToString());
-			m_itemDescriptionLabel.text = string.Format("CRYSTAL_PACK_{0}_DESCRIPTION",productInfo.productIdentifier.ToString());
-			m_itemTitleLabel.text = string.Format("CRYSTAL_PACK_{0}_TITLE",productInfo.productIdentifier.ToString());
+			m_itemDescriptionLabel.text = productInfo.description;
+			m_itemTitleLabel.text = productInfo.title;
 		}
 		else
 		{
 			m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price.ToString());
-            m_itemDescriptionLabel.text = string.Format("GOLD_PACK_{0}_DESCRIPTION", productInfo.productIdentifier.ToString());
-            m_itemTitleLabel.text = string.Format("GOLD_PACK_{0}_TITLE", productInfo.productIdentifier.ToString());
+            m_itemDescriptionLabel.text = productInfo.description;
+            m_itemTitleLabel.text = productInfo.title;
 		}
 		
 
