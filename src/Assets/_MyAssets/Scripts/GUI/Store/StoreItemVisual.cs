@@ -505,7 +505,7 @@ public class StoreItemVisual : MonoBehaviour
                                                        string       message,
                                                        string       source )
     {
-        if( success == true )
+        if( success == true && id == GetStoreId() )
         {
             SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false, false, 0.0f);
         }
@@ -522,7 +522,7 @@ public class StoreItemVisual : MonoBehaviour
         string       message,
         string       source )
     {
-        if( success == true )
+        if( success == true && id == GetStoreId() )
         {
             SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false, false, 0.0f);
 		}
