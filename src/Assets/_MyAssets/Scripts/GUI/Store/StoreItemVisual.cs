@@ -109,6 +109,11 @@ public class StoreItemVisual : MonoBehaviour
 		string currencySeparator = "   ";
 		string price = "";
 
+		// Show Currency Icon and Price (a MAXED or FREE level hides them)
+		NGUITools.SetActive(m_itemPriceLabel.gameObject, true);
+		NGUITools.SetActive(m_currencyImage.gameObject, true);
+		m_itemPriceLabel.enabled = true;
+
 		switch( m_state )
 		{
 		    case State.AVAILABLE:
