@@ -124,7 +124,7 @@ public class MapManager : MonoBehaviour
 			}
 		}
 
-		if( pointsVectors.Count > 3 )
+		if( pointsVectors.Count > 2 )
 		{									 
 			Vector3 [] spline = null;
 			while(pointsVectors.Count < 4)
