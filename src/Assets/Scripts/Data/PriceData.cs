@@ -169,7 +169,7 @@ public static class PriceData
                     break;
                 
             }
-            priceString = priceTag.m_cost.ToString();
+            priceString = priceTag.m_cost.ToString() + " " + currencyString;
         }
 
         return priceString;
