@@ -109,6 +109,11 @@ public class StoreItemVisual : MonoBehaviour
 		string currencySeparator = "   ";
 		string price = "";
 
+		// Show Currency Icon and Price (a MAXED or FREE level hides them)
+		NGUITools.SetActive(m_itemPriceLabel.gameObject, true);
+		NGUITools.SetActive(m_currencyImage.gameObject, true);
+		m_itemPriceLabel.enabled = true;
+
 		switch( m_state )
 		{
 		    case State.AVAILABLE:
@@ -366,14 +371,14 @@ public class StoreItemVisual : MonoBehaviour
 		if( !productInfo.productIdentifier.ToLower().Contains("gold") )
 		{
 			m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price.ToString());
-			m_itemDescriptionLabel.text = string.Format("CRYSTAL_PACK_{0}_DESCRIPTION",productInfo.productIdentifier.ToString());
-			m_itemTitleLabel.text = string.Format("CRYSTAL_PACK_{0}_TITLE",productInfo.productIdentifier.ToString());
+			m_itemDescriptionLabel.text = productInfo.description;
+			m_itemTitleLabel.text = productInfo.title;
 		}
 		else
 		{
 			m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price.ToString());
-            m_itemDescriptionLabel.text = string.Format("GOLD_PACK_{0}_DESCRIPTION", productInfo.productIdentifier.ToString());
-            m_itemTitleLabel.text = string.Format("GOLD_PACK_{0}_TITLE", productInfo.productIdentifier.ToString());
+            m_itemDescriptionLabel.text = productInfo.description;
+            m_itemTitleLabel.text = productInfo.title;
 		}
 		
 
@@ -505,7 +510,7 @@ public class StoreItemVisual : MonoBehaviour
                                                        string       message,
                                                        string       source )
     {
-        if( success == true )
+        if( success == true && id == GetStoreId() )
         {
             SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false, false, 0.0f);
         }
@@ -522,7 +527,7 @@ public class StoreItemVisual : MonoBehaviour
         string       message,
         string       source )
     {
-        if( success == true )
+        if( success == true && id == GetStoreId() )
         {
             SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false, false, 0.0f);
 		}
