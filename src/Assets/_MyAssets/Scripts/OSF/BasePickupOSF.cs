@@ -118,15 +118,18 @@ public class BasePickupOSF : BaseOSF
                 case PickupOSFState.ENTER:
                     if( Time.time > m_sequence_start_time + SHOW_ENTER_TIME)
                     {
-                        m_osf_components["Icon"].Scale( 
-                                                        m_osf_components["Icon"].m_start_scale * 1.1f,
-                                                        m_osf_components["Icon"].m_start_scale * 0.9f, 
-                                                        0.1f, 
-                                                        0f, 
-                                                        EasingType.LINEAR, 
-                                                        1,
-                                                        false, 
-                                                        false);
+                        if( m_osf_components.ContainsKey("Icon") )
+                        {
+                            m_osf_components["Icon"].Scale( 
+                                                            m_osf_components["Icon"].m_start_scale * 1.1f,
+                                                            m_osf_components["Icon"].m_start_scale * 0.9f, 
+                                                            0.1f, 
+                                                            0f, 
+                                                            EasingType.LINEAR, 
+                                                            1,
+                                                            false, 
+                                                            false);
+                        }
                         m_state = PickupOSFState.ENTER_LATE;
                     }
                     break;
