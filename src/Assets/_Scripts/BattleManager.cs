@@ -184,7 +184,7 @@ public class BattleManager : MonoBehaviour
 							m_sim = FindObjectOfType(typeof(AISimulation)) as AISimulation;
 						}
 						
-						if (m_sim.duration < PlayerData.m_currentBattle && m_sim.simulating)
+						if (m_sim != null && m_sim.duration < PlayerData.m_currentBattle && m_sim.simulating)
 						{
 							PlayerData.CreateDefault();
 							m_currentBattle = 1;
