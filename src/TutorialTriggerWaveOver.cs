@@ -50,7 +50,7 @@ public class TutorialTriggerWaveOver : TutorialTriggerBase
 
   private void OnWaveEnded(string id)
   {
-    if (m_state == State.ACTIVE && ((m_battle.m_currentBattle == m_battleIndex) || m_battleIndex == 0))
+    if (m_state == State.ACTIVE && id == m_waveId && ((m_battle.m_currentBattle == m_battleIndex) || m_battleIndex == 0))
     {
       // Hay delay?
       if (m_delay > 0.0f)
