@@ -42,7 +42,7 @@ public class TutorialTriggerMessageShown : TutorialTriggerBase
 
   private void OnMessageShown(TutorialMessage message)
   {
-    if (m_state == State.ACTIVE)
+    if (m_state == State.ACTIVE && m_message != null && m_message == message)
     {
       // Hay delay?
       if (m_delay > 0.0f)
