@@ -4,7 +4,7 @@ using UnityEngine;
 public class CameraController : MonoBehaviour
 {
 	private enum State { MENU, IDLE, SHAKING }
-	private State m_shakeState;
+	private State m_shakeState = State.IDLE;
 
 	public const float SHAKE_DURATION = 0.5f;
 	public const float SHAKE_HEIGHT_START = 0.011f;
@@ -90,6 +90,10 @@ public class CameraController : MonoBehaviour
 
     private void OnPlayerDied()
     {
+        if (m_shakeState == State.SHAKING)
+        {
+            gameObject.transform.position = m_originalCameraPos;
+        }
         m_shakeState = State.IDLE;
     }
 
