@@ -1212,6 +1212,8 @@ public class ScreenGame : MenuScreen
         }
         else
         {
+            yield return new WaitForSeconds(0.05f);
+
             m_Timer -= 0.05f;
         }
         StartCoroutine("KillAllEnemy", m_Timer);

@@ -441,7 +441,7 @@ public class ScreenGameOver : MenuScreen
                 m_rayTwo.alpha = Easing.Apply(0.5f, 0.0f, m_timer, STATE_DURATION[(int)m_state], EasingType.OUT_QUADRATIC);
                 m_rayOne.transform.localScale = Vector3.one * Easing.Apply(RAY_MAX_SCALE, RAY_MIN_SCALE, m_timer, STATE_DURATION[(int)m_state], EasingType.OUT_QUADRATIC);
                 m_rayTwo.transform.localScale = Vector3.one * Easing.Apply(RAY_MAX_SCALE, RAY_MIN_SCALE, m_timer, STATE_DURATION[(int)m_state], EasingType.OUT_QUADRATIC);
-                fastRotation = Easing.Apply(RAY_MIN_ROTATION_FAST, RAY_MIN_ROTATION_FAST, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
+                fastRotation = Easing.Apply(RAY_MAX_ROTATION_FAST, RAY_MIN_ROTATION_FAST, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
                 slowRotation = Easing.Apply(RAY_MAX_ROTATION_SLOW, RAY_MIN_ROTATION_SLOW, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
                 m_rayOne.transform.Rotate(new Vector3(0, 0, fastRotation));
                 m_rayTwo.transform.Rotate(new Vector3(0, 0, -slowRotation));

@@ -47,7 +47,7 @@ public class BattleStartOsf : Osf
                 m_battleIndexFront.alpha = Easing.Apply(0, 1, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
                 m_battleStartFront.alpha = Easing.Apply(0, 1, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
 
-                if(m_timer >= STATE_DURATION[2])
+                if(m_timer >= STATE_DURATION[(int)m_state])
                 {
                     SetState(State.SHOWING);
                 }                                
@@ -62,7 +62,7 @@ public class BattleStartOsf : Osf
                 m_battleIndexFront.alpha = Easing.Apply(1, 0, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
                 m_battleStartFront.alpha = Easing.Apply(1, 0, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
 
-                if(m_timer >= STATE_DURATION[2])
+                if(m_timer >= STATE_DURATION[(int)m_state])
                 {
                     Hide();
                 }

@@ -47,7 +47,7 @@ public class FinalWaveOsf : Osf
                 m_labelFront.alpha = Easing.Apply(0, 1, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
                 m_labelBack.alpha = Easing.Apply(0, 1, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
 
-                if(m_timer >= STATE_DURATION[2])
+                if(m_timer >= STATE_DURATION[(int)m_state])
                 {
                     SetState(State.SHOWING);
                 }                                
@@ -62,7 +62,7 @@ public class FinalWaveOsf : Osf
                 m_labelFront.alpha = Easing.Apply(1, 0, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
                 m_labelBack.alpha = Easing.Apply(1, 0, m_timer, STATE_DURATION[(int)m_state], EasingType.LINEAR);
 
-                if(m_timer >= STATE_DURATION[2])
+                if(m_timer >= STATE_DURATION[(int)m_state])
                 {
                     Hide();
                 }
