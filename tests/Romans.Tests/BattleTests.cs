@@ -552,6 +552,14 @@ namespace Romans.Tests
 		{
 			StartBattle(1);
 			PlayerWall wall = Player.m_player_wall;
+
+			// a hit shakes the camera (as the battle camera's controller), which settles back where it was
+			Transform view = Camera.main.gameObject.AddComponent<CameraController>().transform;
+			Vector3 still = view.position;
+			EventManager.RaiseOnPlayerTakeDamage(10);
+			Assert.True(GameHost.RunUntil(delegate() { return view.position != still; }, 0.3f));
+			Assert.True(GameHost.RunUntil(delegate() { return view.position == still; }, 1f));
+
 			EventManager.RaiseOnEnemyPickup("shield");
 			GameHost.Wait(FRAME);
 			int health = wall.m_currentHealth;
@@ -606,6 +614,10 @@ namespace Romans.Tests
 			trigger.m_command = TutorialTriggerMessageHidden.TutorialCommand.FILL_MANA;
 			int fired = 0;
 			trigger.OnTriggerFired += delegate(TutorialTriggerBase t) { fired++; };
+			TutorialTriggerMessageShown shown = new GameObject("TriggerShown").AddComponent<TutorialTriggerMessageShown>();
+			shown.m_message = new GameObject("OtherMessage").AddComponent<TutorialMessage>();
+			int shownFired = 0;
+			shown.OnTriggerFired += delegate(TutorialTriggerBase t) { shownFired++; };
 			GameHost.Wait(FRAME);
 
 			// not yet activated: nothing
@@ -614,7 +626,9 @@ namespace Romans.Tests
 			Assert.Equal(0, fired);
 
 			trigger.Activate();
+			shown.Activate();
 			message.Show();
+			Assert.Equal(0, shownFired);
 			Assert.True(Battle.m_tutorial);
 			Assert.False(Player.m_input_active);
 			Assert.Equal(0.2f, Time.timeScale);
@@ -627,6 +641,28 @@ namespace Romans.Tests
 			Assert.False(Battle.m_tutorial);
 			Assert.True(Player.m_input_active);
 			Assert.Equal(1f, Time.timeScale);
+
+			// a wave's trigger waits for its wave: the first wave ending fires its trigger, not the final wave's
+			TutorialTriggerWaveOver firstWave = new GameObject("TriggerFirstWave").AddComponent<TutorialTriggerWaveOver>();
+			firstWave.m_waveId = "1";
+			TutorialTriggerWaveOver finalWave = new GameObject("TriggerFinalWave").AddComponent<TutorialTriggerWaveOver>();
+			finalWave.m_waveId = "101";
+			int firstFired = 0;
+			int finalFired = 0;
+			firstWave.OnTriggerFired += delegate(TutorialTriggerBase t) { firstFired++; };
+			finalWave.OnTriggerFired += delegate(TutorialTriggerBase t) { finalFired++; };
+			GameHost.Wait(FRAME);
+			firstWave.Activate();
+			finalWave.Activate();
+			Assert.True(GameHost.RunUntil(delegate()
+			{
+				foreach (EnemyEntity e in Enemies())
+				{
+					e.TakeDamage(1000f, DamageType.ARROW);
+				}
+				return firstFired > 0;
+			}, 20f));
+			Assert.Equal(0, finalFired);
 		}
 	}
 }
