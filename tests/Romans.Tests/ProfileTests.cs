@@ -155,6 +155,21 @@ namespace Romans.Tests
 			Assert.Equal(2, PlayerData.m_promotionsHistory["p1"].count);
 			Assert.Equal(new List<string> { "all" }, PlayerData.m_playerSegment);
 			Assert.Equal(3, PlayerData.m_bonusDays);
+
+			// The same player as version 1 wrote it (its profile ended at the purchases sum), loaded by a new process: it saves again
+			byte[] bytes = File.ReadAllBytes(UserFile);
+			BitConverter.GetBytes(1).CopyTo(bytes, 0);
+			File.WriteAllBytes(UserFile, bytes);
+			ProfileWorld.FreshProcess();
+			PlayerData.m_LastPlayDate = null;
+			PlayerData.m_lastScratchCardDate = null;
+			PlayerData.m_birthDate = null;
+			Assert.True(PlayerData.Load());
+			PlayerData.Save();
+			ProfileWorld.FreshProcess();
+			Assert.True(PlayerData.Load());
+			Assert.Equal(777, PlayerData.m_currencyGold);
+			Assert.Equal(string.Empty, PlayerData.m_birthDate);
 		}
 
 		[Fact]

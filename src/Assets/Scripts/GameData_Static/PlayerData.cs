@@ -348,6 +348,10 @@ public static class PlayerData
  
                     UpgradeToVer4();
  
+                    m_LastPlayDate = System.DateTime.Now.ToString();
+                    m_lastScratchCardDate = DateTime.MinValue.ToString("yyyy-MM-d HH:mm");
+                    m_bonusDays = 1;
+ 
                     stream.Close();
                     fp.Close();
                 }
@@ -472,6 +476,10 @@ public static class PlayerData
             {
                 m_socialNetworksEnabled = false;
             }
+        }
+        else
+        {
+            m_birthDate = string.Empty;
         }
  
         if (GameManager.DEBUG_ENABLED)
@@ -885,7 +893,7 @@ public static class PlayerData
         m_iceUnlocked = true;
         m_fireUnlocked = false;
         m_earthUnlocked = false;
-        m_selectedElemental = (int)GROUND_POWER_TYPE.FIRE;
+        m_selectedElemental = (int)GROUND_POWER_TYPE.WATER;
  
         m_iceSlowDurationLevel = 0;
         m_iceFreezeChanceLevel = 0;
