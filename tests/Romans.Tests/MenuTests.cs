@@ -217,6 +217,10 @@ namespace Romans.Tests
 			Assert.False(PlayerData.sound);
 			int sessions = PlayerData.m_currentSession;
 
+			// Back without having gone to the background (the engine's resume at launch): the same session
+			EngineHost.SetPaused(false);
+			Assert.Equal(sessions, PlayerData.m_currentSession);
+
 			// To the background and back at once: saved, same session
 			EngineHost.SetPaused(true);
 			EngineHost.SetPaused(false);

@@ -32,6 +32,7 @@ public class GameManager : MonoBehaviour
             if (instance)
             {
                 DestroyImmediate(gameObject);
+                return;
             }
             else
             {
@@ -90,7 +91,7 @@ public class GameManager : MonoBehaviour
 		}
 		else
 		{
-			if ((System.DateTime.Now.Subtract(m_pauseTime).TotalMinutes) >= SESSION_TIMEOUT)
+			if (m_pauseTime != DateTime.MinValue && (System.DateTime.Now.Subtract(m_pauseTime).TotalMinutes) >= SESSION_TIMEOUT)
 			{
 				EndSession();
 				EventManager.RaiseOnSessionTimeout();
@@ -192,7 +193,7 @@ public class GameManager : MonoBehaviour
 			Directory.CreateDirectory(fileOutputPath);
 		}
 
-		string fileName = String.Format("{0}/Romans_{1}_{2}.png", fileOutputPath, Constants.VersionString(), DateTime.Now.ToString("yyyyMMddhhmmss"));
+		string fileName = String.Format("{0}/Romans_{1}_{2}.png", fileOutputPath, Constants.VersionString(), DateTime.Now.ToString("yyyyMMddHHmmss"));
 		Application.CaptureScreenshot(fileName);
 		Debug.Log(String.Format("Saved screenshot to '{0}'...", fileName));
 	}// end function SaveScreenshot
