@@ -319,7 +319,7 @@ public class ScreenSplash : MonoBehaviour
         }
 
         PlayerData.CreateDefault();
-        SetState(State.G3);
+        SetState(State.DY);
     }
 
     #region AndroidAlerts
