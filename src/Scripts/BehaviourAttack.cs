@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml.Linq;
+using System.Globalization;
 
 public class BehaviourAttack : BaseBehaviour {
 
@@ -223,7 +224,7 @@ public class BehaviourAttack : BaseBehaviour {
 		}
 
 		if (node.Attribute("time") != null) {
-			if (!float.TryParse(node.Attribute("time").Value, out m_attack_time)) {				
+			if (!float.TryParse(node.Attribute("time").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_attack_time)) {				
 				m_attack_time = 1.0f;
 				EventManager.RaiseOnDebugLog ("Could not parse attack tune value");
 			}
@@ -243,7 +244,7 @@ public class BehaviourAttack : BaseBehaviour {
 		}
 
 		if (node.Attribute("stun") != null) {
-			if (!float.TryParse(node.Attribute("stun").Value, out m_stunned_timeout)) {
+			if (!float.TryParse(node.Attribute("stun").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_stunned_timeout)) {
 				m_stunned_timeout = 0.5f;
 			}
 		} else {

@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 
 /// <summary>
 /// Navigation grid handles units positioning, rotation, estimating grid positions,
@@ -44,10 +45,10 @@ public static class NavigationGrid
 		m_grid_size.y = int.Parse(x.Value);
 		
 		x = XMLHelper.GetElement("planes/ground", xml);
-		m_plane_ground_y = float.Parse(x.Value);
+		m_plane_ground_y = float.Parse(x.Value, CultureInfo.InvariantCulture);
 		
 		x = XMLHelper.GetElement("planes/wall", xml);
-		m_plane_wall_z = float.Parse(x.Value);
+		m_plane_wall_z = float.Parse(x.Value, CultureInfo.InvariantCulture);
 		
 		//find locator objects in scene
 		Vector3 far_left = GameObject.Find("locator_Back_L").transform.position;

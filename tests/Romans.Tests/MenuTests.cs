@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -45,6 +46,47 @@ namespace Romans.Tests
 			Assert.NotNull(GameManager.instance.m_music);
 			Assert.NotNull(MenuManager.instance.GetScreen("ScreenOptions"));
 			Assert.True(GameManager.instance.m_music.IsPlaying(), "menu music not playing");
+		}
+
+		[Fact]
+		public void StartUp_OnACommaDecimalDevice_ReadsTheDataAsWritten()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			int swipes = 0;
+			EventManager.InputTwoVectorEventHandler onSwipe = delegate { swipes++; };
+			EventManager.OnInputTwoVector += onSwipe;
+			try
+			{
+				// a new process: no pooled objects of earlier games
+				ResourcePool.ClearPool();
+				StartToMainMenu();
+				Assert.Equal(0.1f, GameSettings.m_killstreak_gain);
+				Assert.Equal(-9.8f, MathEx.fGravity);
+
+				// A battle: the upgrade tables and the swipe timing are read when it starts
+				GameManager.instance.EnterGameScene(1);
+				BattleManager battle = UnityEngine.Object.FindObjectOfType(typeof(BattleManager)) as BattleManager;
+				Assert.True(GameHost.RunUntil(delegate() { return battle.State == BattleManager.BattleState.ACTIVE; }, 5f));
+				Assert.Equal(0.1f, PropertiesManager.m_permanent.GetProperty("scavenge").GetModifier(1));
+				Assert.Equal(0.1f, battle.m_player.m_weapon_lightning.m_base_pulse_time);
+
+				// A finger held still for 0.7 s and then flicked across the field is no swipe (swipes end by 0.6 s)
+				Vector3 from = Camera.main.WorldToScreenPoint(new Vector3(-8f, 0f, 8f));
+				Vector3 to = Camera.main.WorldToScreenPoint(new Vector3(8f, 0f, 50f));
+				EngineHost.SetTouches(new Touch(0, new Vector2(from.x, from.y), TouchPhase.Began));
+				GameHost.Wait(0.7f);
+				EngineHost.SetTouches(new Touch(0, new Vector2(to.x, to.y), TouchPhase.Moved));
+				GameHost.Wait(1f / GameHost.FPS);
+				EngineHost.ClearTouches();
+				GameHost.Wait(1f / GameHost.FPS);
+				Assert.Equal(0, swipes);
+			}
+			finally
+			{
+				EventManager.OnInputTwoVector -= onSwipe;
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

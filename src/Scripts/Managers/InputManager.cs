@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 public class InputManager : MonoBehaviour {
@@ -38,42 +39,42 @@ public class InputManager : MonoBehaviour {
     #region Methods
     private void Load(XDocument xml) {
         XElement element = XMLHelper.GetElement("input/params/swipe/distance", xml);
-        m_swipe_distance = float.Parse(element.Value);
+        m_swipe_distance = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/params/swipe/timeout", xml);
-        m_swipe_timeout = float.Parse(element.Value);
+        m_swipe_timeout = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/params/swipe/velocity", xml);
-        m_swipe_velocity = float.Parse(element.Value);
+        m_swipe_velocity = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/params/swipe/maxangle", xml);
-        m_swipe_angle = float.Parse(element.Value);
+        m_swipe_angle = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/params/swipe/clamp/near", xml);
-        m_swipe_clamp_near = float.Parse(element.Value);
+        m_swipe_clamp_near = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/params/swipe/clamp/far", xml);
-        m_swipe_clamp_far = float.Parse(element.Value);
+        m_swipe_clamp_far = float.Parse(element.Value, CultureInfo.InvariantCulture);
 
 
         element = XMLHelper.GetElement("input/layers/input/x", xml);
-        float x = float.Parse(element.Value);
+        float x = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/layers/input/z", xml);
-        float z = float.Parse(element.Value);
+        float z = float.Parse(element.Value, CultureInfo.InvariantCulture);
         m_all_scale = new Vector3(x, 1f, z);
         element = XMLHelper.GetElement("input/layers/input/offset", xml);
-        m_all_offset = float.Parse(element.Value);
+        m_all_offset = float.Parse(element.Value, CultureInfo.InvariantCulture);
 
         element = XMLHelper.GetElement("input/layers/field/x", xml);
-        x = float.Parse(element.Value);
+        x = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/layers/field/z", xml);
-        z = float.Parse(element.Value);
+        z = float.Parse(element.Value, CultureInfo.InvariantCulture);
         m_field_scale = new Vector3(x, 1f, z);
         element = XMLHelper.GetElement("input/layers/field/offset", xml);
-        m_field_offset = float.Parse(element.Value);
+        m_field_offset = float.Parse(element.Value, CultureInfo.InvariantCulture);
 
         element = XMLHelper.GetElement("input/layers/ground/x", xml);
-        x = float.Parse(element.Value);
+        x = float.Parse(element.Value, CultureInfo.InvariantCulture);
         element = XMLHelper.GetElement("input/layers/ground/z", xml);
-        z = float.Parse(element.Value);
+        z = float.Parse(element.Value, CultureInfo.InvariantCulture);
         m_ground_scale = new Vector3(x, 1f, z);
         element = XMLHelper.GetElement("input/layers/ground/offset", xml);
-        m_ground_offset = float.Parse(element.Value);
+        m_ground_offset = float.Parse(element.Value, CultureInfo.InvariantCulture);
 
         element = XMLHelper.GetElement("input/debug", xml);
         if (element != null) {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 
 public class WeaponLightning : GameEntity
 {
@@ -187,27 +188,27 @@ public class WeaponLightning : GameEntity
 
         subElement = XMLHelper.GetElement("ammo", xml);
         if (subElement == null) { m_base_ammo = default_base_ammo; }
-        else if (!float.TryParse(subElement.Value, out m_base_ammo)) { m_base_ammo = default_base_ammo; }
+        else if (!float.TryParse(subElement.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_base_ammo)) { m_base_ammo = default_base_ammo; }
 
         subElement = XMLHelper.GetElement("radius", xml);
         if (subElement == null) { m_base_splash_radius = default_base_splash_radius; }
-        else if (!float.TryParse(subElement.Value, out m_base_splash_radius)) { m_base_splash_radius = default_base_splash_radius; }
+        else if (!float.TryParse(subElement.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_base_splash_radius)) { m_base_splash_radius = default_base_splash_radius; }
 
         subElement = XMLHelper.GetElement("damage", xml);
         if (subElement == null) { m_base_damage = default_base_damage; }
-        else if (!float.TryParse(subElement.Value, out m_base_damage)) { m_base_damage = default_base_damage; }
+        else if (!float.TryParse(subElement.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_base_damage)) { m_base_damage = default_base_damage; }
 
         subElement = XMLHelper.GetElement("pulsetime", xml);
         if (subElement == null) { m_base_pulse_time = default_base_pulse_time; }
-        else if (!float.TryParse(subElement.Value, out m_base_pulse_time)) { m_base_pulse_time = default_base_pulse_time; }
+        else if (!float.TryParse(subElement.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_base_pulse_time)) { m_base_pulse_time = default_base_pulse_time; }
 
         subElement = XMLHelper.GetElement("pulsecost", xml);
         if (subElement == null) { m_base_pulse_cost = default_base_pulse_cost; }
-        else if (!float.TryParse(subElement.Value, out m_base_pulse_cost)) { m_base_pulse_cost = default_base_pulse_cost; }
+        else if (!float.TryParse(subElement.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_base_pulse_cost)) { m_base_pulse_cost = default_base_pulse_cost; }
         //recharge time
         subElement = XMLHelper.GetElement("recharge_duration", xml);
         if (subElement == null) { m_recharge_duration = default_base_recharge_duration; }
-        else if (!float.TryParse(subElement.Value, out m_recharge_duration)) { m_recharge_duration = default_base_recharge_duration; }
+        else if (!float.TryParse(subElement.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_recharge_duration)) { m_recharge_duration = default_base_recharge_duration; }
 
         return true;
     }

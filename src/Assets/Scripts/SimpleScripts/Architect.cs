@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Xml.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class WaveProperties
 {
@@ -44,7 +45,7 @@ public class WaveProperties
         XElement element = XMLHelper.GetElement("wave/probability", xml);
         if (element != null)
         {
-            if (!float.TryParse(element.Value, out this.m_probability))
+            if (!float.TryParse(element.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out this.m_probability))
             {
                 if (GameManager.DEBUG_ENABLED)
                     EventManager.RaiseOnDebugLog("Could not parse wave probability, using default");
@@ -386,7 +387,7 @@ public class WaveProperties
 
                 if (action.Attribute("time") != null)
                 {
-                    if (!float.TryParse(action.Attribute("time").Value, out node.time))
+                    if (!float.TryParse(action.Attribute("time").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out node.time))
                     {
                         parsed_ok = false;
                     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using UnityEngine;
 using System;
@@ -17,7 +18,7 @@ public class PlayerPermanentUpgradePickupGoldProperties : BasePermanentUpgradePr
 			string[] modifierStrings = xml.Value.Split (',');
 			m_upgradeModifiers = new float[modifierStrings.Length];
 			for( int i = 0; i < modifierStrings.Length; ++i ) {
-				m_upgradeModifiers[i] = float.Parse (modifierStrings[i]);
+				m_upgradeModifiers[i] = float.Parse (modifierStrings[i], CultureInfo.InvariantCulture);
 			}
 			m_levelsNum = m_upgradeModifiers.Length;
 		}
@@ -47,7 +48,7 @@ public class PlayerPermanentUpgradePickupHealthProperties : BasePermanentUpgrade
 			string[] modifierStrings = xml.Value.Split (',');
 			m_upgradeModifiers = new float[modifierStrings.Length];
 			for( int i = 0; i < modifierStrings.Length; ++i ) {
-				m_upgradeModifiers[i] = float.Parse (modifierStrings[i]);
+				m_upgradeModifiers[i] = float.Parse (modifierStrings[i], CultureInfo.InvariantCulture);
 			}
 			m_levelsNum = m_upgradeModifiers.Length;
 		}
@@ -77,7 +78,7 @@ public class PlayerPermanentUpgradePickupManaProperties : BasePermanentUpgradePr
 			string[] modifierStrings = xml.Value.Split (',');
 			m_upgradeModifiers = new float[modifierStrings.Length];
 			for( int i = 0; i < modifierStrings.Length; ++i ) {
-				m_upgradeModifiers[i] = float.Parse (modifierStrings[i]);
+				m_upgradeModifiers[i] = float.Parse (modifierStrings[i], CultureInfo.InvariantCulture);
 			}
 			m_levelsNum = m_upgradeModifiers.Length;
 		}
@@ -107,7 +108,7 @@ public class PlayerPermanentUpgradePickupShieldProperties : BasePermanentUpgrade
 			string[] modifierStrings = xml.Value.Split (',');
 			m_upgradeModifiers = new float[modifierStrings.Length];
 			for( int i = 0; i < modifierStrings.Length; ++i ) {
-				m_upgradeModifiers[i] = float.Parse (modifierStrings[i]);
+				m_upgradeModifiers[i] = float.Parse (modifierStrings[i], CultureInfo.InvariantCulture);
 			}
 			m_levelsNum = m_upgradeModifiers.Length;
 		}
@@ -137,7 +138,7 @@ public class PlayerPermanentUpgradeScavengeProperties : BasePermanentUpgradeProp
 			string[] modifierStrings = xml.Value.Split (',');
 			m_upgradeModifiers = new float[modifierStrings.Length];
 			for( int i = 0; i < modifierStrings.Length; ++i ) {
-				m_upgradeModifiers[i] = float.Parse (modifierStrings[i]);
+				m_upgradeModifiers[i] = float.Parse (modifierStrings[i], CultureInfo.InvariantCulture);
 			}
 			m_levelsNum = m_upgradeModifiers.Length;
 		}

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 
 public class WeaponGround : GameEntity 
 {
@@ -118,7 +119,7 @@ public class WeaponGround : GameEntity
 			
 		// get cost
 		element = XMLHelper.GetElement("cost", xml);
-		if (float.TryParse(element.Value, out m_baseCost) == false)
+		if (float.TryParse(element.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_baseCost) == false)
 			m_baseCost = 60.0f;
 
 		return true;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Xml.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class GameSettings
 {
@@ -52,7 +53,7 @@ public class GameSettings
         if(node != null)
         {
             float value;
-            if (float.TryParse(node.Value, out value))
+            if (float.TryParse(node.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 m_killstreak_time = value;
             }
@@ -70,7 +71,7 @@ public class GameSettings
         if (node != null)
         {
             float value;
-            if (float.TryParse(node.Value, out value))
+            if (float.TryParse(node.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 m_killstreak_gain = value;
             }
@@ -88,7 +89,7 @@ public class GameSettings
         if (node != null)
         {
             float value;
-            if (float.TryParse(node.Value, out value))
+            if (float.TryParse(node.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 m_killstreak_diminish = value;
             }
@@ -124,7 +125,7 @@ public class GameSettings
         node = XMLHelper.GetElement("game/awards/crystals", doc);
         if (node != null)
         { 
-            if(!float.TryParse(node.Value, out m_crystal_gain))
+            if(!float.TryParse(node.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out m_crystal_gain))
             {
                 m_crystal_gain = default_crystal_gain;
             }
@@ -181,7 +182,7 @@ public class GameSettings
             m_gold_gain = new float[items.Length];
             for (int i = 0; i < items.Length; i++)
             { 
-                if(!float.TryParse(items[i], out m_gold_gain[i]))
+                if(!float.TryParse(items[i], NumberStyles.Float, CultureInfo.InvariantCulture, out m_gold_gain[i]))
                 {
                     m_gold_gain[i] = default_gold_gain[i];
                 }
@@ -197,7 +198,7 @@ public class GameSettings
         if (node != null)
         {
             float value;
-            if (float.TryParse(node.Value, out value))
+            if (float.TryParse(node.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 MathEx.fGravity = value;
             }
