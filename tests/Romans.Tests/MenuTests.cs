@@ -33,6 +33,8 @@ namespace Romans.Tests
 			string profile = GameHost.NewProfileFolder();
 			GameHost.Start(profile);
 			Assert.NotNull(GameHost.Find("ScreenSplash"));
+			// Settings whose rate-us node lists no battles: no battle asks for a rating
+			FileManager.m_instance.GetFile("Game/Game").Root.Element("rateus").Attribute("battles").Remove();
 
 			// Still the splash after the logos: the first menu waits for the end of the story picture (6 s)
 			GameHost.Wait(5f);
@@ -46,6 +48,7 @@ namespace Romans.Tests
 			Assert.NotNull(GameManager.instance.m_music);
 			Assert.NotNull(MenuManager.instance.GetScreen("ScreenOptions"));
 			Assert.True(GameManager.instance.m_music.IsPlaying(), "menu music not playing");
+			Assert.Empty(GameSettings.m_rateusBattles);
 		}
 
 		[Fact]

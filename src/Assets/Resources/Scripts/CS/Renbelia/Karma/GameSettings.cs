@@ -218,6 +218,10 @@ public class GameSettings
                 m_arenaChangingDays = DEFAULT_CHANGING_DAYS;
             }
         }
+        else
+        {
+            m_arenaChangingDays = DEFAULT_CHANGING_DAYS;
+        }
 
         //BATTLE SETTINGS
         node = XMLHelper.GetElement("game/battle_settings", doc);
@@ -252,7 +256,7 @@ public class GameSettings
         if (node != null)
         {
             m_rateusWinOnly = XMLHelper.GetAttributeBool(node, "only_win", true);
-            string[] items = XMLHelper.GetAttributeString(node, "battles", string.Empty).Split(',');
+            string[] items = XMLHelper.GetAttributeString(node, "battles", string.Empty).Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
             m_rateusBattles = new int[items.Length];
             for(int i=0; i<items.Length; i++)
             {
