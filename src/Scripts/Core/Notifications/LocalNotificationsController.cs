@@ -54,7 +54,7 @@ public class LocalNotificationsController
 		if(GameSettings.NOTIFICATIONS["lightning"].delay == -1) //tuto
 			return DateTime.Now.AddMinutes(1);
 		
-		int extraHours = dateTime.Subtract(DateTime.Now).Hours;
+		int extraHours = (int)dateTime.Subtract(DateTime.Now).TotalHours;
 		
 		if(extraHours < GameSettings.NOTIFICATIONS["lightning"].delay)
 			return DateTime.Now.AddHours(GameSettings.NOTIFICATIONS["lightning"].delay);

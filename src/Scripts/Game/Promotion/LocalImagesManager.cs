@@ -20,6 +20,7 @@ public class LocalImagesManager
 		Texture2D texture = new Texture2D(2, 2);
 		if (!texture.LoadImage(File.ReadAllBytes(path)))
 		{
+			Object.Destroy(texture);
 			return null;
 		}
 		return texture;

@@ -247,6 +247,10 @@ public class Promotion : MonoBehaviour
 				case "time_from_promotion":
 					conditionObject.AddComponent<TimeFromOtherPromotionCondition>();
 				break;
+
+				default:
+					Destroy(conditionObject);
+				continue;
 			}
 			
 			conditionObject.transform.parent = transform;

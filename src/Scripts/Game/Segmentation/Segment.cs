@@ -23,10 +23,10 @@ public class Segment
 	{
 		m_id = XMLHelper.GetAttributeString (node, "id", string.Empty);
 		m_minPurchaseCount = XMLHelper.GetAttributeInt (node, "min_purchase_count", 0);
-		m_minPurchaseTotalSum = XMLHelper.GetAttributeInt (node, "min_purchase_total_sum", 0);
+		m_minPurchaseTotalSum = XMLHelper.GetAttributeFloat (node, "min_purchase_total_sum", 0);
 		m_minSeniority = XMLHelper.GetAttributeInt (node, "min_seniority", 0);
 		m_minAverageSessionDuration = XMLHelper.GetAttributeFloat(node, "min_average_session_time", 0);
-		string[] timeFromLastSession = XMLHelper.GetAttributeString (node, "time_from_last_session_range", string.Empty).Split ('-');
+		string[] timeFromLastSession = XMLHelper.GetAttributeString (node, "time_from_last_session_range", "0-" + int.MaxValue).Split ('-');
 		m_minTimeSinceLastSession = Convert.ToInt32 (timeFromLastSession [0]);
 		m_maxTimeSinceLastSession = Convert.ToInt32 (timeFromLastSession [1]);
 		m_itemsBoughtIdsAndroid = XMLHelper.GetAttributeString (node, "item_bought_ids_android", string.Empty).Split (',');

@@ -132,9 +132,9 @@ public class AnalyticsData
         if (GameManager.DEBUG_ENABLED)
         {
             Debug.LogWarning("AnalyticsData: transferTime = " + transferTime);
-            m_transferTime = transferTime;
-            m_totalFilesLoadingTime = filesLoadingTime;
-            m_transferError = transferError;
         }
+        m_transferTime = transferTime;
+        m_totalFilesLoadingTime = filesLoadingTime;
+        m_transferError = transferError;
     }
 }
