@@ -240,8 +240,7 @@ public class WeaponLightning : GameEntity
     {
         if (screen.name == "ScreenGame")
 		{
-			float temp = (float)(DateTime.Now.Subtract(m_initDate).TotalMinutes / m_recharge_duration * m_base_ammo);
-			m_ammo = m_ammo + temp;
+			m_ammo = m_ammo + (float)(DateTime.Now.Subtract(m_initDate).TotalMinutes / m_recharge_duration * m_base_ammo);
 			m_initDate = DateTime.Now;
 			
 			if(m_ammo > m_base_ammo) {
