@@ -20,7 +20,7 @@ public class WeaponLightning : GameEntity
     private float default_base_pulse_time = 0.1F;
     private float default_base_pulse_cost = 5.0F;
     private float default_base_ammo = 100.0F;
-    private float default_base_recharge_duration = 1440;
+    private float default_base_recharge_duration = LIGHTNING_RECHARGE_TIME;
     #endregion
     public float m_base_damage;
     public float m_base_splash_radius;
