@@ -56,10 +56,10 @@ public static class NavigationGrid
 		Vector3 near_left = GameObject.Find("locator_Front_L").transform.position;
 		Vector3 near_right = GameObject.Find("locator_Front_R").transform.position;
 
-		m_gridBounds[0] = far_left;
-		m_gridBounds[1] = far_right;
-		m_gridBounds[2] = near_left;
-		m_gridBounds[3] = near_right;
+		m_gridBounds[(int)BOUNDS.TOP_LEFT] = far_left;
+		m_gridBounds[(int)BOUNDS.TOP_RIGHT] = far_right;
+		m_gridBounds[(int)BOUNDS.BOTTOM_LEFT] = near_left;
+		m_gridBounds[(int)BOUNDS.BOTTOM_RIGHT] = near_right;
 
 		InitializeGrid(m_grid_size, far_left, far_right, near_left, near_right, m_plane_ground_y, m_plane_wall_z);
 	}
