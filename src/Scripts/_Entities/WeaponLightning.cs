@@ -20,7 +20,7 @@ public class WeaponLightning : GameEntity
     private float default_base_pulse_time = 0.1F;
     private float default_base_pulse_cost = 5.0F;
     private float default_base_ammo = 100.0F;
-    private float default_base_recharge_duration = 1440;
+    private float default_base_recharge_duration = LIGHTNING_RECHARGE_TIME;
     #endregion
     public float m_base_damage;
     public float m_base_splash_radius;
@@ -240,8 +240,7 @@ public class WeaponLightning : GameEntity
     {
         if (screen.name == "ScreenGame")
 		{
-			float temp = (float)(DateTime.Now.Subtract(m_initDate).TotalMinutes / m_recharge_duration * m_base_ammo);
-			m_ammo = m_ammo + temp;
+			m_ammo = m_ammo + (float)(DateTime.Now.Subtract(m_initDate).TotalMinutes / m_recharge_duration * m_base_ammo);
 			m_initDate = DateTime.Now;
 			
 			if(m_ammo > m_base_ammo) {
