@@ -472,7 +472,7 @@ public class BattleManager : MonoBehaviour
 
 	private void IncrementBattles()
 	{
-		if (m_currentBattle < 100 && (m_currentBattle >= PlayerData.m_currentBattle))
+		if (m_currentBattle < PlayerData.BATTLES_SIZE && (m_currentBattle >= PlayerData.m_currentBattle))
 		{
 			PlayerData.m_currentBattle++;
 			m_battleIncremented = true;
