@@ -165,15 +165,15 @@ public class BasePickupOSF : BaseOSF
         {
             m_osf_components["Icon"].Scale( Vector3.zero, 
                                             m_osf_components["Icon"].m_start_scale * 1.1f, 
-                                            0.23f, 
+                                            ALL_SHOW_SCALE_TIME, 
                                             0f, 
                                             EasingType.LINEAR, 
                                             1,
                                             false, 
                                             false);
-            m_osf_components["Icon"].Fade(  0f,     
-                    1f,     
-                    0.2f, 
+            m_osf_components["Icon"].Fade(  ICON_SHOW_ALPHA_START,     
+                    ICON_SHOW_ALPHA_END,     
+                    ICON_SHOW_ALPHA_TIME, 
                     0f,         
                     EasingType.LINEAR, 
                     1,      
@@ -185,7 +185,7 @@ public class BasePickupOSF : BaseOSF
         {
             m_osf_components["Backdrop"].Scale( Vector3.zero, 
                                                 m_osf_components["Backdrop"].m_start_scale * 0.8f, 
-                                                0.23f, 
+                                                ALL_SHOW_SCALE_TIME, 
                                                 0f, 
                                                 EasingType.LINEAR, 
                                                 1,
@@ -221,12 +221,12 @@ public class BasePickupOSF : BaseOSF
                     false, 
                     false);
             
-            m_osf_components["Rays"].Rotate(   0f,     
-                    -90f,     
-                     3.4f, 
+            m_osf_components["Rays"].Rotate(   RAYS_SHOW_ROTATE_START,     
+                    RAYS_SHOW_ROTATE_END,     
+                     RAYS_SHOW_ROTATE_TIME, 
                     0f,         
                     EasingType.LINEAR, 
-                    1,      
+                    RAYS_SHOW_ROTATE_LOOPS,      
                     false, 
                     false);
         }
@@ -263,10 +263,10 @@ public class BasePickupOSF : BaseOSF
         
         if( m_osf_components.ContainsKey("Vignette") )
         {
-            m_osf_components["Vignette"].Fade(  0f,     
-                    0.5f,     
-                    0.2f, 
-                    0.1f,         
+            m_osf_components["Vignette"].Fade(  VIGNETTE_SHOW_ALPHA_START,     
+                    VIGNETTE_SHOW_ALPA_END,     
+                    VIGNETTE_SHOW_ALPHA_TIME, 
+                    VIGNETTE_SHOW_ALPHA_DELAY,         
                     EasingType.LINEAR, 
                     1,      
                     false, 
@@ -298,8 +298,8 @@ public class BasePickupOSF : BaseOSF
         {
             m_osf_components["Icon"].Fade(  1f,     
                                                 0f,     
-                                                0.25f, 
-                                                0.1f,         
+                                                ALL_HIDE_ALPHA_TIME, 
+                                                ICON_HIDE_ALPHA_DELAY,         
                                                 EasingType.LINEAR, 
                                                 1,      
                                                 false, 
@@ -318,7 +318,7 @@ public class BasePickupOSF : BaseOSF
         {
             m_osf_components["Backdrop"].Fade(  1f,     
                                                 0f,     
-                                                0.25f, 
+                                                ALL_HIDE_ALPHA_TIME, 
                                                 0f,         
                                                 EasingType.LINEAR, 
                                                 1,      
@@ -338,7 +338,7 @@ public class BasePickupOSF : BaseOSF
         {
             m_osf_components["Rays"].Fade(  0.5f,     
                     0f,     
-                    0.25f, 
+                    ALL_HIDE_ALPHA_TIME, 
                     0f,         
                     EasingType.LINEAR, 
                     1,      
@@ -350,7 +350,7 @@ public class BasePickupOSF : BaseOSF
         {
             m_osf_components["Rays2"].Fade(  0.5f,     
                     0f,     
-                    0.25f, 
+                    ALL_HIDE_ALPHA_TIME, 
                     0f,         
                     EasingType.LINEAR, 
                     1,      
