@@ -79,8 +79,8 @@ public class Promotion : MonoBehaviour
 	{
 		if(m_addConditions != null && m_addConditions.Count > 0)
 		{
-			foreach (BasePromotionCondition promotion in m_addConditions)
-				promotion.OnTriggerFired -= Activate;
+			foreach (BasePromotionCondition condition in m_addConditions)
+				condition.OnTriggerFired -= Activate;
 		}
 	}
 
@@ -103,12 +103,12 @@ public class Promotion : MonoBehaviour
 		switch(m_state)
 		{
 			case State.READY:
-				foreach (BasePromotionCondition promotion in m_addConditions)
-					promotion.Activate();
+				foreach (BasePromotionCondition condition in m_addConditions)
+					condition.Activate();
 				break;
 			case State.DONE:
-				foreach (BasePromotionCondition promotion in m_addConditions)
-					promotion.Deactivate();
+				foreach (BasePromotionCondition condition in m_addConditions)
+					condition.Deactivate();
 				break;
 		}
 	}
