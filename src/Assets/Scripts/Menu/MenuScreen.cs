@@ -107,20 +107,20 @@ public class MenuScreen : MonoBehaviour
                 DestroyImmediate(buttonMessage);
             }
 
-            UIButtonMessage MsgMsgClick = button.gameObject.AddComponent<UIButtonMessage>();
-            MsgMsgClick.target = gameObject;
-            MsgMsgClick.trigger = UIButtonMessage.Trigger.OnClick;
-            MsgMsgClick.functionName = "OnClick";
+            UIButtonMessage msgClick = button.gameObject.AddComponent<UIButtonMessage>();
+            msgClick.target = gameObject;
+            msgClick.trigger = UIButtonMessage.Trigger.OnClick;
+            msgClick.functionName = "OnClick";
 
-            UIButtonMessage MsgMsgDown = button.gameObject.AddComponent<UIButtonMessage>();
-            MsgMsgDown.target = gameObject;
-            MsgMsgDown.trigger = UIButtonMessage.Trigger.OnPress;
-            MsgMsgDown.functionName = "OnPress";
+            UIButtonMessage msgDown = button.gameObject.AddComponent<UIButtonMessage>();
+            msgDown.target = gameObject;
+            msgDown.trigger = UIButtonMessage.Trigger.OnPress;
+            msgDown.functionName = "OnPress";
 
-            UIButtonMessage MsgMsgUp = button.gameObject.AddComponent<UIButtonMessage>();
-            MsgMsgUp.target = gameObject;
-            MsgMsgUp.trigger = UIButtonMessage.Trigger.OnRelease;
-            MsgMsgUp.functionName = "OnRelease";
+            UIButtonMessage msgUp = button.gameObject.AddComponent<UIButtonMessage>();
+            msgUp.target = gameObject;
+            msgUp.trigger = UIButtonMessage.Trigger.OnRelease;
+            msgUp.functionName = "OnRelease";
         }
     }
 }
