@@ -696,10 +696,10 @@ public class ScreenGameOver : MenuScreen
                 PlayerData.m_currencyGold += m_goldBonus;
                 PlayerData.m_currencyCrystals += m_crystalBonus;
 
-                string Test123 = "Reward," + m_goldBonus.ToString() + "," + PlayerData.m_currencyGold.ToString();
+                string reward = "Reward," + m_goldBonus.ToString() + "," + PlayerData.m_currencyGold.ToString();
                 using (AndroidJavaClass jc2 = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                 using (var jo = jc2.GetStatic<AndroidJavaObject>("currentActivity")) {
-                    jo.Call("EarnedGold", Test123);
+                    jo.Call("EarnedGold", reward);
                 }
 
                 // Look for level up bonuses
