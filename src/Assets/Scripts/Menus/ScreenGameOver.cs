@@ -788,13 +788,13 @@ public class ScreenGameOver : MenuScreen
                 PlayerData.m_CurrentTiLi = PlayerData.m_playerLevel + 11;		//升级加体力
 
                 GameObject tiao = Instantiate(Resources.Load("Menus/OSFS/LevelUpOsf")) as GameObject;
-                UISpriteAnimation[] p1 = tiao.transform.GetComponentsInChildren<UISpriteAnimation>();
-                for (int i = 0; i < p1.Length; i++) {
-                    p1[i].Reset();
+                UISpriteAnimation[] animations = tiao.transform.GetComponentsInChildren<UISpriteAnimation>();
+                for (int i = 0; i < animations.Length; i++) {
+                    animations[i].Reset();
                 }
-                UISprite[] p2 = tiao.transform.GetComponentsInChildren<UISprite>();
-                for (int i = 0; i < p2.Length; i++) {
-                    p2[i].MakePixelPerfect();
+                UISprite[] sprites = tiao.transform.GetComponentsInChildren<UISprite>();
+                for (int i = 0; i < sprites.Length; i++) {
+                    sprites[i].MakePixelPerfect();
                 }
                 tiao.transform.parent = transform;
                 tiao.transform.localPosition = new Vector3(0, 0, 0);
