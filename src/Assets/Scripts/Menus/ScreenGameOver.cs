@@ -645,9 +645,9 @@ public class ScreenGameOver : MenuScreen
                 GunDong(0, m_battle.m_battleScore, 2, m_scoreLabel);
                 GunDong(0, m_battle.m_battleKillCount, 2, m_enemiesKilledLabel);
                 GunDong(0, m_battle.m_battleKillStreakMax, 2, m_killStreakLabel);
-                string m_String = string.Format("{0} {1}", StringManager.Instance.GetString("GAME_OVER_TITLE"), (m_battle.m_isLost ? m_battle.m_currentBattle.ToString() : (m_battle.m_currentBattle - 1).ToString()));
+                string title = string.Format("{0} {1}", StringManager.Instance.GetString("GAME_OVER_TITLE"), (m_battle.m_isLost ? m_battle.m_currentBattle.ToString() : (m_battle.m_currentBattle - 1).ToString()));
                     
-                StartCoroutine("GuanQiaPlay", m_String);
+                StartCoroutine("GuanQiaPlay", title);
 
                 // Check unlocks
                 m_itemsBefore = m_armory.CheckUnlockedItems(ScreenArmory.Tabs.ALL);
@@ -922,10 +922,10 @@ public class ScreenGameOver : MenuScreen
         }
     }
 
-    private IEnumerator GuanQiaPlay(string m_String) {
+    private IEnumerator GuanQiaPlay(string title) {
         m_titleLabel.text = null;
-        for (int i = 0; i < m_String.Length; i++) {
-            m_titleLabel.text += m_String[i];
+        for (int i = 0; i < title.Length; i++) {
+            m_titleLabel.text += title[i];
             yield return new WaitForSeconds(0.15f);
         }
     }
