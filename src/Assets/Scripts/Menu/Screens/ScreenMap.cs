@@ -349,9 +349,9 @@ public class ScreenMap : MenuScreen
 	//----------------------------------------------------------------
 	// OnSendTiLi
 	//----------------------------------------------------------------
-	private void OnSendTiLi(string m_String, int m_Int)
+	private void OnSendTiLi(string tiLiText, int tiLi)
 	{
-		if(m_Int < 0)
+		if(tiLi < 0)
 		{
 			m_TiLiBuZuGameObject.SetActiveRecursively(true);
 			return;
@@ -359,9 +359,9 @@ public class ScreenMap : MenuScreen
 		else
 		{
 
-			PlayerData.m_CurrentTiLi = m_Int;
-			m_TopBarTiLiLabel2.text = m_String;
-			m_TopBarTiLiBar.fillAmount = (float)(m_Int) /  (float)(PlayerData.m_playerLevel + 11);
+			PlayerData.m_CurrentTiLi = tiLi;
+			m_TopBarTiLiLabel2.text = tiLiText;
+			m_TopBarTiLiBar.fillAmount = (float)(tiLi) /  (float)(PlayerData.m_playerLevel + 11);
 		}
 
 
