@@ -203,8 +203,8 @@ public class ScreenSplash : MonoBehaviour
         float realWidth = (m_images[1].width * Screen.height) / m_images[1].height;
         float leftOffset = (Screen.width - realWidth) / 2;
 
-        float scaleW = (float)(realWidth / 1366f);
-        float scaleH = (float)(Screen.height / 768f);
+        float scaleW = realWidth / 1366f;
+        float scaleH = Screen.height / 768f;
 
         GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), m_blankBackground);
 
