@@ -645,9 +645,9 @@ public class ScreenGameOver : MenuScreen
                 GunDong(0, m_battle.m_battleScore, 2, m_scoreLabel);
                 GunDong(0, m_battle.m_battleKillCount, 2, m_enemiesKilledLabel);
                 GunDong(0, m_battle.m_battleKillStreakMax, 2, m_killStreakLabel);
-                string m_String = string.Format("{0} {1}", StringManager.Instance.GetString("GAME_OVER_TITLE"), (m_battle.m_isLost ? m_battle.m_currentBattle.ToString() : (m_battle.m_currentBattle - 1).ToString()));
+                string title = string.Format("{0} {1}", StringManager.Instance.GetString("GAME_OVER_TITLE"), (m_battle.m_isLost ? m_battle.m_currentBattle.ToString() : (m_battle.m_currentBattle - 1).ToString()));
                     
-                StartCoroutine("GuanQiaPlay", m_String);
+                StartCoroutine("GuanQiaPlay", title);
 
                 // Check unlocks
                 m_itemsBefore = m_armory.CheckUnlockedItems(ScreenArmory.Tabs.ALL);
@@ -696,10 +696,10 @@ public class ScreenGameOver : MenuScreen
                 PlayerData.m_currencyGold += m_goldBonus;
                 PlayerData.m_currencyCrystals += m_crystalBonus;
 
-                string Test123 = "Reward," + m_goldBonus.ToString() + "," + PlayerData.m_currencyGold.ToString();
+                string reward = "Reward," + m_goldBonus.ToString() + "," + PlayerData.m_currencyGold.ToString();
                 using (AndroidJavaClass jc2 = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                 using (var jo = jc2.GetStatic<AndroidJavaObject>("currentActivity")) {
-                    jo.Call("EarnedGold", Test123);
+                    jo.Call("EarnedGold", reward);
                 }
 
                 // Look for level up bonuses
@@ -788,13 +788,13 @@ public class ScreenGameOver : MenuScreen
                 PlayerData.m_CurrentTiLi = PlayerData.m_playerLevel + 11;		//升级加体力
 
                 GameObject tiao = Instantiate(Resources.Load("Menus/OSFS/LevelUpOsf")) as GameObject;
-                UISpriteAnimation[] p1 = tiao.transform.GetComponentsInChildren<UISpriteAnimation>();
-                for (int i = 0; i < p1.Length; i++) {
-                    p1[i].Reset();
+                UISpriteAnimation[] animations = tiao.transform.GetComponentsInChildren<UISpriteAnimation>();
+                for (int i = 0; i < animations.Length; i++) {
+                    animations[i].Reset();
                 }
-                UISprite[] p2 = tiao.transform.GetComponentsInChildren<UISprite>();
-                for (int i = 0; i < p2.Length; i++) {
-                    p2[i].MakePixelPerfect();
+                UISprite[] sprites = tiao.transform.GetComponentsInChildren<UISprite>();
+                for (int i = 0; i < sprites.Length; i++) {
+                    sprites[i].MakePixelPerfect();
                 }
                 tiao.transform.parent = transform;
                 tiao.transform.localPosition = new Vector3(0, 0, 0);
@@ -922,10 +922,10 @@ public class ScreenGameOver : MenuScreen
         }
     }
 
-    private IEnumerator GuanQiaPlay(string m_String) {
+    private IEnumerator GuanQiaPlay(string title) {
         m_titleLabel.text = null;
-        for (int i = 0; i < m_String.Length; i++) {
-            m_titleLabel.text += m_String[i];
+        for (int i = 0; i < title.Length; i++) {
+            m_titleLabel.text += title[i];
             yield return new WaitForSeconds(0.15f);
         }
     }
