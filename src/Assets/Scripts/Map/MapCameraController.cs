@@ -26,9 +26,9 @@ public class MapCameraController : MonoBehaviour
 	private State m_state = State.IDLE;
 	private float m_animTimer = 0f;
 
-	private float m_currentZoom = 280f;
+	private float m_currentZoom = ZOOM_MIN;
 	private float m_currentSprintDelta = SPRING_DELTA;
-	private float m_currentSprintDeltaZoom = 10f;
+	private float m_currentSprintDeltaZoom = SPRING_DELTA_ZOOM;
 	
 	private Vector3 m_dragStartPoint;
 	private Vector3 m_posBeforeDrag;
@@ -133,7 +133,7 @@ public class MapCameraController : MonoBehaviour
 			
 			// change the orthographic size based on the change in distance between the touches.
 			ClampZoom( -deltaMagnitudeDiff );
-			transform.position = Easing.Apply(m_pinchStart, m_pinchEnd, Mathf.Abs(m_currentZoom - m_pinchStartZoom) / (280.0f-102.0f), 1f, EasingType.LINEAR);
+			transform.position = Easing.Apply(m_pinchStart, m_pinchEnd, Mathf.Abs(m_currentZoom - m_pinchStartZoom) / (ZOOM_MIN-ZOOM_MAX), 1f, EasingType.LINEAR);
 		
 			
 			ClampPosition( transform.position );
@@ -143,7 +143,7 @@ public class MapCameraController : MonoBehaviour
 			float deltaMagnitudeDiff = Input.GetAxis("Mouse ScrollWheel");
 		
 			ClampZoom( -deltaMagnitudeDiff );
-			transform.position = Easing.Apply(m_pinchStart, m_pinchEnd, Mathf.Abs(m_currentZoom - m_pinchStartZoom) / (280.0f-102.0f), 1f, EasingType.LINEAR);
+			transform.position = Easing.Apply(m_pinchStart, m_pinchEnd, Mathf.Abs(m_currentZoom - m_pinchStartZoom) / (ZOOM_MIN-ZOOM_MAX), 1f, EasingType.LINEAR);
 			
 			ClampPosition( transform.position );
 		}
