@@ -178,7 +178,7 @@ public class MapManager : MonoBehaviour
 				Vector3 p1 = inCoordinates[i + 0];
 				Vector3 p2 = inCoordinates[i + 1];
 				Vector3 p3 = inCoordinates[i + 2];
-				result.Add(PointOnCurve(p0, p1, p2, p3, (float)1f / samples * offset)); // On first loop, get start point
+				result.Add(PointOnCurve(p0, p1, p2, p3, 1f / samples * offset)); // On first loop, get start point
 			}
 		}
 		
