@@ -53,7 +53,7 @@ public class FinalWaveOsf : Osf
                 }                                
                 break;
             case State.SHOWING:
-                if(m_timer >= STATE_DURATION[2])
+                if(m_timer >= STATE_DURATION[(int)m_state])
                 {
                     SetState(State.FADE_OUT);
                 }

@@ -41,7 +41,7 @@ public class PickUpGoldTextOsf : Osf
             case State.INITIAL:
                 break;                        
             case State.SHOWING:
-                if(m_timer >= STATE_DURATION[1])
+                if(m_timer >= STATE_DURATION[(int)m_state])
                 {
                     Hide();
                 }
