@@ -35,7 +35,7 @@ public class PickupOSFShield : BasePickupOSF
 
         if (m_osf_components.ContainsKey("Shield"))
         {
-            m_osf_components["Shield"].Fade(0.0f, 1.0f, PickupOSFShield.SHIELD_ENTER_ALPHA_TIME, PickupOSFShield.SHIELD_ENTER_ALPHA_DELAY, PickupOSFShield.SHIELD_ENTER_EASING);
+            m_osf_components["Shield"].Fade(PickupOSFShield.SHIELD_ENTER_ALPHA_START, PickupOSFShield.SHIELD_ENTER_ALPHA_END, PickupOSFShield.SHIELD_ENTER_ALPHA_TIME, PickupOSFShield.SHIELD_ENTER_ALPHA_DELAY, PickupOSFShield.SHIELD_ENTER_EASING);
             m_osf_components["Shield"].Scale(m_osf_components["Shield"].m_start_scale, m_osf_components["Shield"].m_start_scale * PickupOSFShield.SHIELD_PULSE_SCALE, PickupOSFShield.SHIELD_PULSE_TIME, 0.0f, PickupOSFShield.SHIELD_PULSE_EASING, 0, true);
         }
 
