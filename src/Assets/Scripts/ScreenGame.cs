@@ -521,24 +521,24 @@ public class ScreenGame : MenuScreen
                 break;
             case State.IDLE_BEFORE_END_WIN:
 				
-				GameObject freeOsf = Instantiate(Resources.Load("Menus/OSFS/BattleEndVictoryOsf(new)")) as GameObject;
+				GameObject wonOsf = Instantiate(Resources.Load("Menus/OSFS/BattleEndVictoryOsf(new)")) as GameObject;
 
-                UISpriteAnimation[] ssaff = freeOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
-                for (int i = 0; i < ssaff.Length; i++)
+                UISpriteAnimation[] wonAnimations = wonOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
+                for (int i = 0; i < wonAnimations.Length; i++)
                 {
-                    ssaff[i].Reset();
+                    wonAnimations[i].Reset();
                 }
 
-                UISprite[] uus = freeOsf.transform.GetComponentsInChildren<UISprite>();
-                for (int i = 0; i < uus.Length; i++)
+                UISprite[] wonSprites = wonOsf.transform.GetComponentsInChildren<UISprite>();
+                for (int i = 0; i < wonSprites.Length; i++)
                 {
-                    uus[i].MakePixelPerfect();
+                    wonSprites[i].MakePixelPerfect();
                 }
 
-				freeOsf.transform.parent = base.transform;
-				freeOsf.transform.localPosition = Vector3.zero;
-				freeOsf.transform.localScale = Vector3.one;
-				Destroy(freeOsf, 2);
+				wonOsf.transform.parent = base.transform;
+				wonOsf.transform.localPosition = Vector3.zero;
+				wonOsf.transform.localScale = Vector3.one;
+				Destroy(wonOsf, 2);
 
 				break;
             case State.REVIVE:
@@ -552,15 +552,15 @@ public class ScreenGame : MenuScreen
 
                 GameObject lostOsf = Instantiate(Resources.Load("Menus/OSFS/BattleEndDefeatOsf(new)")) as GameObject;
 
-                UISpriteAnimation[] esss = lostOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
-                for (int i = 0; i < esss.Length; i++)
+                UISpriteAnimation[] lostAnimations = lostOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
+                for (int i = 0; i < lostAnimations.Length; i++)
                 {
-                    esss[i].Reset();
+                    lostAnimations[i].Reset();
                 }
-                UISprite[] sass = lostOsf.transform.GetComponentsInChildren<UISprite>();
-                for (int i = 0; i < sass.Length; i++)
+                UISprite[] lostSprites = lostOsf.transform.GetComponentsInChildren<UISprite>();
+                for (int i = 0; i < lostSprites.Length; i++)
                 {
-                    sass[i].MakePixelPerfect();
+                    lostSprites[i].MakePixelPerfect();
                 }
 				lostOsf.transform.parent = base.transform;
 				lostOsf.transform.localPosition = new Vector3(0, 200, 0);
