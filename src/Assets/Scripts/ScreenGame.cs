@@ -897,7 +897,7 @@ public class ScreenGame : MenuScreen
             m_session.State = m_session.m_LastState;
             m_RevivePanel.SetActiveRecursively(false);
             
-            m_session.m_player.m_player_wall.m_currentHealth = (int)m_session.m_player.m_player_wall.m_maxHealth;
+            m_session.m_player.m_player_wall.m_currentHealth = m_session.m_player.m_player_wall.m_maxHealth;
             m_session.m_player.m_weapon_ground.Fill();
             UpdateLabels();
 
@@ -1329,7 +1329,7 @@ public class ScreenGame : MenuScreen
 
     private void OnEnemyTookCriticalDamage(EnemyEntity entity)
     {
-        ShowOsfAtPosition("CriticalHitOsf", ((MonoBehaviour)entity).transform.position + new Vector3(2f, 1f, 0));
+        ShowOsfAtPosition("CriticalHitOsf", entity.transform.position + new Vector3(2f, 1f, 0));
     }
 
     private void OnPlayerTookDamage(PlayerWall wall)
