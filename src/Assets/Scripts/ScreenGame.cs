@@ -1221,11 +1221,8 @@ public class ScreenGame : MenuScreen
 
     private void OnLevelDayStart(BattleManager level)
     {
-        float value = 0.0f;
-
-        value = (m_dayProgressEnd.transform.position.x - m_dayProgressStart.transform.position.x) / GameSettings.m_battleDuration;
+        m_dayProgressDelta = (m_dayProgressEnd.transform.position.x - m_dayProgressStart.transform.position.x) / GameSettings.m_battleDuration;
         m_dayProgressTarget = m_dayProgressStart.transform.position.x;
-        m_dayProgressDelta = value;
 
         switch (level.m_player.m_weapon_ground.currentType)
         {
