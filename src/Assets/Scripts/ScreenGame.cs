@@ -1187,9 +1187,9 @@ public class ScreenGame : MenuScreen
         }
     }
 
-    private IEnumerator KillAllEnemy(float m_Timer)
+    private IEnumerator KillAllEnemy(float timer)
     {
-        if (m_Timer < 0.05f)
+        if (timer < 0.05f)
         {
             yield return null;
             yield break;
@@ -1202,9 +1202,9 @@ public class ScreenGame : MenuScreen
 
                 yield return new WaitForSeconds(0.05f);
 
-                m_Timer -= 0.05f;
+                timer -= 0.05f;
 
-                if (m_Timer <= 0)
+                if (timer <= 0)
                 {
                     break;
                 }
@@ -1214,9 +1214,9 @@ public class ScreenGame : MenuScreen
         {
             yield return new WaitForSeconds(0.05f);
 
-            m_Timer -= 0.05f;
+            timer -= 0.05f;
         }
-        StartCoroutine("KillAllEnemy", m_Timer);
+        StartCoroutine("KillAllEnemy", timer);
     }
 
     private void OnLevelDayStart(BattleManager level)
