@@ -521,24 +521,24 @@ public class ScreenGame : MenuScreen
                 break;
             case State.IDLE_BEFORE_END_WIN:
 				
-				GameObject freeOsf = Instantiate(Resources.Load("Menus/OSFS/BattleEndVictoryOsf(new)")) as GameObject;
+				GameObject wonOsf = Instantiate(Resources.Load("Menus/OSFS/BattleEndVictoryOsf(new)")) as GameObject;
 
-                UISpriteAnimation[] ssaff = freeOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
-                for (int i = 0; i < ssaff.Length; i++)
+                UISpriteAnimation[] wonAnimations = wonOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
+                for (int i = 0; i < wonAnimations.Length; i++)
                 {
-                    ssaff[i].Reset();
+                    wonAnimations[i].Reset();
                 }
 
-                UISprite[] uus = freeOsf.transform.GetComponentsInChildren<UISprite>();
-                for (int i = 0; i < uus.Length; i++)
+                UISprite[] wonSprites = wonOsf.transform.GetComponentsInChildren<UISprite>();
+                for (int i = 0; i < wonSprites.Length; i++)
                 {
-                    uus[i].MakePixelPerfect();
+                    wonSprites[i].MakePixelPerfect();
                 }
 
-				freeOsf.transform.parent = base.transform;
-				freeOsf.transform.localPosition = Vector3.zero;
-				freeOsf.transform.localScale = Vector3.one;
-				Destroy(freeOsf, 2);
+				wonOsf.transform.parent = base.transform;
+				wonOsf.transform.localPosition = Vector3.zero;
+				wonOsf.transform.localScale = Vector3.one;
+				Destroy(wonOsf, 2);
 
 				break;
             case State.REVIVE:
@@ -552,15 +552,15 @@ public class ScreenGame : MenuScreen
 
                 GameObject lostOsf = Instantiate(Resources.Load("Menus/OSFS/BattleEndDefeatOsf(new)")) as GameObject;
 
-                UISpriteAnimation[] esss = lostOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
-                for (int i = 0; i < esss.Length; i++)
+                UISpriteAnimation[] lostAnimations = lostOsf.transform.GetComponentsInChildren<UISpriteAnimation>();
+                for (int i = 0; i < lostAnimations.Length; i++)
                 {
-                    esss[i].Reset();
+                    lostAnimations[i].Reset();
                 }
-                UISprite[] sass = lostOsf.transform.GetComponentsInChildren<UISprite>();
-                for (int i = 0; i < sass.Length; i++)
+                UISprite[] lostSprites = lostOsf.transform.GetComponentsInChildren<UISprite>();
+                for (int i = 0; i < lostSprites.Length; i++)
                 {
-                    sass[i].MakePixelPerfect();
+                    lostSprites[i].MakePixelPerfect();
                 }
 				lostOsf.transform.parent = base.transform;
 				lostOsf.transform.localPosition = new Vector3(0, 200, 0);
@@ -897,7 +897,7 @@ public class ScreenGame : MenuScreen
             m_session.State = m_session.m_LastState;
             m_RevivePanel.SetActiveRecursively(false);
             
-            m_session.m_player.m_player_wall.m_currentHealth = (int)m_session.m_player.m_player_wall.m_maxHealth;
+            m_session.m_player.m_player_wall.m_currentHealth = m_session.m_player.m_player_wall.m_maxHealth;
             m_session.m_player.m_weapon_ground.Fill();
             UpdateLabels();
 
@@ -1187,9 +1187,9 @@ public class ScreenGame : MenuScreen
         }
     }
 
-    private IEnumerator KillAllEnemy(float m_Timer)
+    private IEnumerator KillAllEnemy(float timer)
     {
-        if (m_Timer < 0.05f)
+        if (timer < 0.05f)
         {
             yield return null;
             yield break;
@@ -1202,9 +1202,9 @@ public class ScreenGame : MenuScreen
 
                 yield return new WaitForSeconds(0.05f);
 
-                m_Timer -= 0.05f;
+                timer -= 0.05f;
 
-                if (m_Timer <= 0)
+                if (timer <= 0)
                 {
                     break;
                 }
@@ -1214,18 +1214,15 @@ public class ScreenGame : MenuScreen
         {
             yield return new WaitForSeconds(0.05f);
 
-            m_Timer -= 0.05f;
+            timer -= 0.05f;
         }
-        StartCoroutine("KillAllEnemy", m_Timer);
+        StartCoroutine("KillAllEnemy", timer);
     }
 
     private void OnLevelDayStart(BattleManager level)
     {
-        float value = 0.0f;
-
-        value = (m_dayProgressEnd.transform.position.x - m_dayProgressStart.transform.position.x) / GameSettings.m_battleDuration;
+        m_dayProgressDelta = (m_dayProgressEnd.transform.position.x - m_dayProgressStart.transform.position.x) / GameSettings.m_battleDuration;
         m_dayProgressTarget = m_dayProgressStart.transform.position.x;
-        m_dayProgressDelta = value;
 
         switch (level.m_player.m_weapon_ground.currentType)
         {
@@ -1329,7 +1326,7 @@ public class ScreenGame : MenuScreen
 
     private void OnEnemyTookCriticalDamage(EnemyEntity entity)
     {
-        ShowOsfAtPosition("CriticalHitOsf", ((MonoBehaviour)entity).transform.position + new Vector3(2f, 1f, 0));
+        ShowOsfAtPosition("CriticalHitOsf", entity.transform.position + new Vector3(2f, 1f, 0));
     }
 
     private void OnPlayerTookDamage(PlayerWall wall)
