@@ -110,8 +110,8 @@ public class GameManager : MonoBehaviour
 	public void EndSession()
 	{
 		PlayerData.m_currentSession++;
-		PlayerData.m_averageSessionDuration = (float)(((PlayerData.m_averageSessionDuration * (PlayerData.m_currentSession - 1)) +
-													m_sessionTime / 60.0f) / PlayerData.m_currentSession);
+		PlayerData.m_averageSessionDuration = ((PlayerData.m_averageSessionDuration * (PlayerData.m_currentSession - 1)) +
+													m_sessionTime / 60.0f) / PlayerData.m_currentSession;
 		m_sessionTime = 0.0f;
 		PlayerData.Save();
 	}
