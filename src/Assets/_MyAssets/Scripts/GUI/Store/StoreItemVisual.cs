@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-// currency enum: the global CurrencyType (Assets/Scripts/Data/CurrencyType.cs)
 
 public class StoreItemVisual : MonoBehaviour 
 {
